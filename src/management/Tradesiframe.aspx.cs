@@ -18,30 +18,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page
     string UploadPath;
     string[,] strdate;
 
-    #region NEW PROPERTIES
-    /// <summary>
-    /// This Will Return the Profile Instance
-    /// </summary>
-
-    protected new System.Web.Profile.DefaultProfile Profile
-    {
-        get
-        {
-            return (System.Web.Profile.DefaultProfile)this.Context.Profile;
-        }
-    }
-    /// <summary>
-    /// This Will Give Instance Of Current HttpApplication
-    /// </summary>
-
-    protected new ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return (ASP.global_asax)this.Context.ApplicationInstance;
-        }
-    }
-    #endregion
 
 
     public string[] InputName = new string[20];
