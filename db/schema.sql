@@ -48,3 +48,13 @@ create table tbl_trans_menu (
     mnu_menuLink varchar(200),
     mnu_segmentid int
 );
+
+-- Depository clients.
+create table master_cdslclients (
+    cdslclients_boid varchar(16) primary key,
+    cdslclients_BenAccountNumber varchar(8) not null,
+    cdslclients_FirstHolderName varchar(100) not null,
+    cdslclients_PAN varchar(10),
+    cdslclients_AccountStatus varchar(20),
+    cdslclients_OpeningDate date
+);

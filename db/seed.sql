@@ -10,7 +10,17 @@ insert into tbl_master_branch values (1, 'Head Office', null), (2, 'City Branch'
 insert into tbl_master_user values (1, 'admin', 1, 'A');
 insert into tbl_trans_Lastsegment values (1, 'COR0000001', 1), (1, 'COR0000001', 2), (1, 'COR0000001', 3);
 insert into Master_Currency values (1, 'Indian Rupee', 'INR'), (2, 'US Dollar', 'USD');
-insert into tbl_trans_menu (mnu_menuName, mnu_menuLink, mnu_segmentid) values
-    ('Welcome Letter', '../management/frm_WelcomeLetter.aspx', 1),
-    ('Welcome Letter', '../management/frm_WelcomeLetter.aspx', 2),
-    ('Welcome Letter', '../management/frm_WelcomeLetter.aspx', 3);
+insert into tbl_trans_menu (mnu_menuName, mnu_menuLink, mnu_segmentid)
+select p.name, '../management/' || p.page, seg_id
+from (values ('Welcome Letter', 'frm_WelcomeLetter.aspx'),
+             ('CDSL Client', 'CdslClient_general.aspx'),
+             ('Unreconciled Demat Transactions', 'frm_UnreconciledDematTransactions_Show.aspx'),
+             ('Issue Slip Books', 'frm_IssueSlipBooks.aspx'),
+             ('Issue Slip Books (DP)', 'frm_IssueSlipBooks1.aspx'),
+             ('Cancel Slip', 'frm_CancelSlip.aspx'),
+             ('Demat Batches', 'batch_cancel_nsecm.aspx'),
+             ('Arbitrage Rates', 'frm_ArbitrageRates_Int.aspx'),
+             ('Inter Account Transfer', 'InterAccountTransfer.aspx'),
+             ('Pledge Transactions', 'PledgeTransactions.aspx'),
+             ('Trade Import', 'Tradesiframe.aspx')) as p(name, page)
+cross join tbl_master_segment order by seg_id, p.page;
