@@ -58,3 +58,25 @@ create table master_cdslclients (
     cdslclients_AccountStatus varchar(20),
     cdslclients_OpeningDate date
 );
+
+-- Demat transactions: deliveries between clients' and own accounts, batched for export.
+create table trans_demattransactions (
+    DematTransactions_ID serial primary key,
+    DematTransactions_Date timestamp not null,
+    DematTransactions_ExchangeSegmentID int,
+    DematTransactions_CompanyID varchar(20),
+    DematTransactions_FinYear varchar(10),
+    DematTransactions_CustomerID varchar(20),
+    DematTransactions_ISIN varchar(12),
+    DematTransactions_ProductID int,
+    DematTransactions_Quantity numeric(18, 4) not null,
+    DematTransactions_ownAccountS varchar(30),
+    DematTransactions_ownAccountT varchar(30),
+    DematTransactions_BatchNumber varchar(20),
+    DematTransactions_BatchExportDate timestamp,
+    DematTransactions_Slipnumber varchar(20),
+    DematTransactions_Remarks varchar(200),
+    DematTransactions_IsReconciled int not null default 0,
+    DematTransactions_CreateUser int,
+    DematTransactions_CreateDateTime timestamp default localtimestamp
+);

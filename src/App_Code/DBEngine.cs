@@ -130,7 +130,7 @@ public class DBEngine
         string page = new Uri(url).Segments[new Uri(url).Segments.Length - 1];
         SqlCommand cmd = new SqlCommand("select mnu_id from tbl_trans_menu where mnu_menuLink like @page and mnu_segmentid = @segment");
         cmd.Parameters.AddWithValue("@page", "%/" + page);
-        cmd.Parameters.AddWithValue("@segment", (object)Convert.ToString(context.Session["userlastsegment"]));
+        cmd.Parameters.AddWithValue("@segment", context.Session["userlastsegment"] ?? DBNull.Value);
         if (Fill(cmd).Rows.Count == 0)
             context.Response.Redirect("~/SignIn.aspx", true);
     }
