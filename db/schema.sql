@@ -80,3 +80,61 @@ create table trans_demattransactions (
     DematTransactions_CreateUser int,
     DematTransactions_CreateDateTime timestamp default localtimestamp
 );
+
+create table master_nsdlclients (
+    NsdlClients_BenAccountID varchar(8) primary key,
+    NsdlClients_DPID varchar(8),
+    NsdlClients_BenFirstHolderName varchar(100) not null,
+    NsdlClients_Signature varchar(200)
+);
+alter table master_cdslclients add column cdslclients_Signature varchar(200);
+
+-- The DP's stock of delivery instruction slips: books BookFrom..BookTo holding slips SlipFrom..SlipTo,
+-- as many slips in each book, per DP id, slip type and series (SlipNoPrefix, null when none).
+create table Master_DPSlipsStock (
+    DPSlipsStock_ID serial primary key,
+    DPSlipsStock_DPID varchar(16) not null,
+    DPSlipsStock_SlipType varchar(10) not null,
+    DPSlipsStock_SlipNoPrefix varchar(2),
+    DPSlipsStock_BookFrom int not null,
+    DPSlipsStock_BookTo int not null,
+    DPSlipsStock_SlipFrom int not null,
+    DPSlipsStock_SlipTo int not null
+);
+
+-- The slips issued to accounts, one row a slip. Status: I issued, U used, P partly used, C cancelled.
+create table Master_DPSlipsIssue (
+    DPSlipsIssue_ID serial primary key,
+    DPSlipsIssue_DPID varchar(16) not null,
+    DPSlipsIssue_SlipType varchar(10) not null,
+    DPSlipsIssue_SlipNoPrefix varchar(2),
+    DPSlipsIssue_SlipNo int not null,
+    DPSlipsIssue_BookNo int,
+    DPSlipsIssue_AccountID varchar(16) not null,
+    DPSlipsIssue_POA varchar(1),
+    DPSlipsIssue_IsLoose varchar(1),
+    DPSlipsIssue_DisFormat varchar(10),
+    DPSlipsIssue_IssueDate date,
+    DPSlipsIssue_Status varchar(1) not null default 'I',
+    DPSlipsIssue_Remarks varchar(200),
+    DPSlipsIssue_CancelReason varchar(200),
+    DPSlipsIssue_CreateUser int
+);
+
+-- The accounts ledger: debits and credits of sub-accounts within main accounts.
+create table Trans_AccountsLedger (
+    AccountsLedger_ID serial primary key,
+    AccountsLedger_TransactionDate timestamp not null,
+    AccountsLedger_MainAccountID varchar(20) not null,
+    AccountsLedger_SubAccountID varchar(20),
+    AccountsLedger_AmountDr numeric(18, 2) not null default 0,
+    AccountsLedger_AmountCr numeric(18, 2) not null default 0,
+    AccountsLedger_ExchangeSegmentID int,
+    AccountsLedger_CompanyID varchar(20),
+    AccountsLedger_FinYear varchar(10),
+    AccountsLedger_CurrencyID int,
+    AccountsLedger_TransactionType varchar(20),
+    AccountsLedger_TransactionReferenceID varchar(30),
+    AccountsLedger_Narration varchar(300),
+    AccountsLedger_CreateUser int
+);
