@@ -92,3 +92,35 @@ returns table ("ID" text, "AccName" text, "LastTransDate" text, "Signature" text
           select NsdlClients_BenAccountID, NsdlClients_BenFirstHolderName, NsdlClients_Signature
           from master_nsdlclients where dp = 'NSDL' and NsdlClients_BenAccountID = AccountID) c
 $$;
+
+-- Cancels the slips of the range that are issued to the account and unused, keeping the reason.
+-- First row's second column: -1 when no slip of the range is issued to the account, 0 when all were
+-- cancelled, [x] when some were not; then a row per slip not cancelled: its number and 1 (not issued to
+-- this account, or already cancelled), 2 (used) or 0 (partly used).
+create or replace function sp_CancelDpSlip(dpid text, benId text, slipType text, slipPrefix text,
+    slipFrom int, slipTo int, reason text)
+returns table ("SlipNo" text, "Result" text) language plpgsql as $$
+declare
+    issued int; cancelled int;
+begin
+    create temp table range_slips on commit drop as
+    select n, i.DPSlipsIssue_ID as id, i.DPSlipsIssue_Status as status
+    from generate_series(sp_CancelDpSlip.slipFrom, sp_CancelDpSlip.slipTo) n
+    left join Master_DPSlipsIssue i on i.DPSlipsIssue_DPID = sp_CancelDpSlip.dpid and i.DPSlipsIssue_SlipType = sp_CancelDpSlip.slipType
+        and i.DPSlipsIssue_SlipNoPrefix is not distinct from slip_series(sp_CancelDpSlip.slipPrefix)
+        and i.DPSlipsIssue_SlipNo = n and i.DPSlipsIssue_AccountID = sp_CancelDpSlip.benId;
+    select count(id) into issued from range_slips;
+    if issued = 0 then
+        return query select '', '-1'; return;
+    end if;
+    update Master_DPSlipsIssue set DPSlipsIssue_Status = 'C', DPSlipsIssue_CancelReason = sp_CancelDpSlip.reason
+    where DPSlipsIssue_ID in (select id from range_slips where status = 'I');
+    get diagnostics cancelled = row_count;
+    if cancelled = (select count(*) from range_slips) then
+        return query select cancelled::text, '0'; return;
+    end if;
+    return query select cancelled::text, '[x]';
+    return query select coalesce(slip_series(sp_CancelDpSlip.slipPrefix), '') || n,
+        case when status = 'U' then '2' when status = 'P' then '0' else '1' end
+    from range_slips where status is distinct from 'I' order by n;
+end $$;
