@@ -70,8 +70,8 @@ create table trans_demattransactions (
     DematTransactions_ISIN varchar(12),
     DematTransactions_ProductID int,
     DematTransactions_Quantity numeric(18, 4) not null,
-    DematTransactions_ownAccountS varchar(30),
-    DematTransactions_ownAccountT varchar(30),
+    DematTransactions_ownAccountS int,
+    DematTransactions_ownAccountT int,
     DematTransactions_BatchNumber varchar(20),
     DematTransactions_BatchExportDate timestamp,
     DematTransactions_Slipnumber varchar(20),
@@ -137,4 +137,26 @@ create table Trans_AccountsLedger (
     AccountsLedger_TransactionReferenceID varchar(30),
     AccountsLedger_Narration varchar(300),
     AccountsLedger_CreateUser int
+);
+
+-- The DP's own accounts (pool, margin pledge and re-pledge accounts, ...).
+create table master_dpaccounts (
+    DPAccounts_ID serial primary key,
+    DPACCounts_CompanyID varchar(20),
+    DPACCounts_ExchangeSegmentID int,
+    DPACCounts_DPID varchar(16),
+    DPACCounts_ClientID varchar(16),
+    DPACCounts_CMBPID varchar(16),
+    DPACCounts_AccountType varchar(20),
+    DPACCounts_ShortName varchar(100),
+    DpAccounts_IsClosed varchar(1)
+);
+
+-- Files exported for the segment, such as the demat batch files in ExportFiles/DematBatch/.
+create table trans_exportfiles (
+    ExportFiles_ID serial primary key,
+    ExportFiles_segment int,
+    ExportFiles_BatchNumber varchar(20),
+    ExportFiles_type varchar(50),
+    ExportFiles_Name varchar(200)
 );

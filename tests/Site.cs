@@ -80,7 +80,24 @@ public class Site
         return r.Content.ReadAsStringAsync().Result;
     }
 
-    public HttpResponseMessage Raw(HttpRequestMessage m) => http.SendAsync(m).Result;
+    /// <summary>Posts the current page back and returns the raw answer, for downloads.</summary>
+    public HttpResponseMessage PostBackRaw(Dictionary<string, string> fields, string eventTarget)
+    {
+        var all = State(fields);
+        all["__EVENTTARGET"] = eventTarget; all["__EVENTARGUMENT"] = "";
+        return http.PostAsync(url, new FormUrlEncodedContent(all)).Result;
+    }
+
+    /// <summary>The project's folder (the one that holds build.sh).</summary>
+    public static string ProjectRoot
+    {
+        get
+        {
+            var d = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(d.FullName, "build.sh"))) d = d.Parent;
+            return d.FullName;
+        }
+    }
 
     /// <summary>Runs SQL on the database, for a test's own data.</summary>
     public static void Sql(string sql, params (string, object)[] args)
