@@ -160,3 +160,32 @@ create table trans_exportfiles (
     ExportFiles_type varchar(50),
     ExportFiles_Name varchar(200)
 );
+
+-- Exchanges, products (scrips and underlying assets) and inter-exchange arbitrage rates.
+create table Master_Exchange (
+    Exchange_id serial primary key,
+    Exchange_shortname varchar(20) not null,
+    Exchange_Name varchar(100)
+);
+create table Master_Products (
+    Products_ID serial primary key,
+    Products_Name varchar(200) not null,
+    Products_ShortName varchar(50),
+    Products_ExchangeSegmentID int
+);
+create table Trans_IntArbRates (
+    IntArbRates_ID serial primary key,
+    IntArbRates_Date timestamp not null,
+    IntArbRates_AssetID int not null,
+    IntArbRates_ExchangeFrom int not null,
+    IntArbRates_ExchangeTo int not null,
+    IntArbRates_ExpiryFrom timestamp,
+    IntArbRates_ExpiryTo timestamp,
+    IntArbRates_Rate numeric(18, 4),
+    IntArbRates_HChrg numeric(18, 4),
+    IntArbRates_Prm numeric(18, 4),
+    IntArbRates_FPrm numeric(18, 4),
+    IntArbRates_CreateTime timestamp,
+    IntArbRates_CreateUser int,
+    IntArbRates_ExchangeSegmentID int
+);
