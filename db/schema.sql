@@ -189,3 +189,34 @@ create table Trans_IntArbRates (
     IntArbRates_CreateUser int,
     IntArbRates_ExchangeSegmentID int
 );
+
+-- Main accounts of the ledger, currency rates, and the clients with their groups, branches and DP details.
+create table Master_MainAccount (
+    MainAccount_AccountCode varchar(20) primary key,
+    MainAccount_Name varchar(100) not null,
+    MainAccount_SubLedgerType varchar(30)
+);
+create table Master_CurrencyRate (
+    CurrencyRate_CurrencyID int not null,
+    CurrencyRate_Date date not null,
+    CurrencyRate_Rate numeric(18, 6) not null,
+    primary key (CurrencyRate_CurrencyID, CurrencyRate_Date)
+);
+create table tbl_master_contact (
+    cnt_internalId varchar(20) primary key,
+    cnt_firstName varchar(100) not null,
+    cnt_branchid int
+);
+create table tbl_master_groupmaster (
+    gpm_id serial primary key,
+    gpm_Description varchar(100) not null,
+    gpm_Type varchar(50) not null
+);
+create table tbl_trans_group (
+    grp_contactId varchar(20) not null,
+    grp_groupMaster int not null
+);
+create table tbl_master_contactdpdetails (
+    dpd_cntId varchar(20) not null,
+    dpd_POA int not null default 0
+);

@@ -10,6 +10,11 @@ insert into tbl_master_branch values (1, 'Head Office', null), (2, 'City Branch'
 insert into tbl_master_user values (1, 'admin', 1, 'A');
 insert into tbl_trans_Lastsegment values (1, 'COR0000001', 1), (1, 'COR0000001', 2), (1, 'COR0000001', 3);
 insert into Master_Currency values (1, 'Indian Rupee', 'INR'), (2, 'US Dollar', 'USD');
+insert into Master_MainAccount values
+    ('SYSTM00001', 'Clients - Trading Account', 'Customers'),
+    ('SYSTM00002', 'Clients - Margin Deposit', 'Customers'),
+    ('SYSTM00042', 'CDSL Clients', 'DP Clients'),
+    ('SYSTM00043', 'NSDL Clients', 'DP Clients');
 insert into tbl_trans_menu (mnu_menuName, mnu_menuLink, mnu_segmentid)
 select p.name, '../management/' || p.page, seg_id
 from (values ('Welcome Letter', 'frm_WelcomeLetter.aspx'),

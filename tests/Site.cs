@@ -55,10 +55,10 @@ public class Site
     }
 
     /// <summary>Posts the current page back with its hidden state and the given control values.</summary>
-    public string PostBack(Dictionary<string, string> fields, string eventTarget = null)
+    public string PostBack(Dictionary<string, string> fields, string eventTarget = null, string eventArgument = "")
     {
         var all = State(fields);
-        if (eventTarget != null) { all["__EVENTTARGET"] = eventTarget; all["__EVENTARGUMENT"] = ""; }
+        if (eventTarget != null) { all["__EVENTTARGET"] = eventTarget; all["__EVENTARGUMENT"] = eventArgument; }
         var r = http.PostAsync(url, new FormUrlEncodedContent(all)).Result;
         Html = r.Content.ReadAsStringAsync().Result;
         return Html;

@@ -221,10 +221,10 @@ class Session
         var args = new List<string>();
         foreach (var p in ps)
         {
-            string n = p.Name.TrimStart('@').ToLowerInvariant();
-            if (!argNames.Contains(n)) continue;
-            args.Add("\"" + n + "\" => @" + n);
-            cmd.Parameters.Add(Param(n, p.Value));
+            string n = argNames.FirstOrDefault(a => string.Equals(a, p.Name.TrimStart('@'), StringComparison.OrdinalIgnoreCase));
+            if (n == null) continue;
+            args.Add("\"" + n + "\" => @p" + args.Count);
+            cmd.Parameters.Add(Param("p" + (args.Count - 1), p.Value));
         }
         cmd.CommandText = "select * from \"" + name + "\"(" + string.Join(", ", args) + ")";
         var rows = new List<object[]>(); var cols = new List<(string Name, string Type)>();
