@@ -8,6 +8,7 @@ need=()
 command -v mcs >/dev/null || need+=(mono-devel)
 command -v fastcgi-mono-server4 >/dev/null || need+=(mono-fastcgi-server4)
 command -v nginx >/dev/null || need+=(nginx-light)
+[ -f /usr/share/fonts/truetype/dejavu/DejaVuSans.ttf ] || need+=(fonts-dejavu-core)
 [ -x /usr/lib/postgresql/15/bin/postgres ] || need+=(postgresql)
 if [ ${#need[@]} -gt 0 ]; then
     apt-get update -qq
@@ -22,6 +23,9 @@ for stub in stubs/*/; do
     mcs -nologo -target:library -r:System.Web -r:System.Data -r:System.Web.Extensions -out:"src/bin/$name.dll" "$stub"*.cs
 done
 ln -sf ../stubs/SignIn.aspx src/SignIn.aspx
+dotnet build lib -nologo -v q -o .run/lib
+find .run/lib -maxdepth 1 -name '*.dll' ! -name Packages.dll -exec cp {} src/bin/ \;
+cp /usr/lib/mono/4.5/Facades/netstandard.dll src/bin/
 dotnet build stubs/SqlServer -nologo -v q -c Release -o .run/sqlserver
 
 pg_ctlcluster 15 main start 2>/dev/null || true

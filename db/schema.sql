@@ -76,6 +76,7 @@ create table trans_demattransactions (
     DematTransactions_BatchExportDate timestamp,
     DematTransactions_Slipnumber varchar(20),
     DematTransactions_Remarks varchar(200),
+    DematTransactions_Reference varchar(30),
     DematTransactions_IsReconciled int not null default 0,
     DematTransactions_CreateUser int,
     DematTransactions_CreateDateTime timestamp default localtimestamp
@@ -171,6 +172,7 @@ create table Master_Products (
     Products_ID serial primary key,
     Products_Name varchar(200) not null,
     Products_ShortName varchar(50),
+    Products_ISIN varchar(12),
     Products_ExchangeSegmentID int
 );
 create table Trans_IntArbRates (

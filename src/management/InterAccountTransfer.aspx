@@ -3,6 +3,7 @@
 <head runat="server">
     <title>Inter Account Transfer</title>
     <script type="text/javascript" src="../js/site.js"></script>
+    <script type="text/javascript" src="../js/picker.js"></script>
     <script type="text/javascript">
         function $id(id) { return document.getElementById(id); }
 
@@ -47,32 +48,6 @@
             }
         }
 
-        // Picking clients, groups or branches: "Kind~id;name,id;name" goes to the server.
-        var pickKind = '', picked = [];
-        function StartPick(kind) {
-            pickKind = kind; picked = [];
-            $id('lblPickKind').innerHTML = kind;
-            $id('lblPicked').innerHTML = '';
-            $id('divPick').style.display = '';
-        }
-        function PickQuery() {
-            if (pickKind == 'Clients')
-                return "select top 10 cnt_internalId, cnt_firstName from tbl_master_contact where cnt_internalId like 'CL%' and cnt_firstName like @text order by cnt_firstName";
-            if (pickKind == 'Group')
-                return "select top 10 gpm_id, gpm_Description from tbl_master_groupmaster where gpm_Type = '" + $id('ddlgrouptype').value.replace(/'/g, "''") + "' and gpm_Description like @text";
-            return "select top 10 branch_id, branch_description from tbl_master_branch where branch_description like @text";
-        }
-        function AddPick() {
-            var id = $id('txtPick_hidden').value;
-            if (id == '' || id == 'No Record Found') return;
-            picked.push(id + ';' + $id('txtPick').value);
-            $id('lblPicked').innerHTML = picked.join(', ');
-            $id('txtPick').value = $id('txtPick_hidden').value = '';
-        }
-        function DonePick() {
-            if (picked.length) CallServer(pickKind + '~' + picked.join(','), '');
-            $id('divPick').style.display = 'none';
-        }
         function ReceiveServerData(r) {
             var at = r.indexOf('~');
             $id('lblChosen').innerHTML = r.substring(0, at) + ': ' + r.substring(at + 1);
