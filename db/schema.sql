@@ -173,7 +173,19 @@ create table Master_Products (
     Products_Name varchar(200) not null,
     Products_ShortName varchar(50),
     Products_ISIN varchar(12),
+    Products_CompanyID int,
     Products_ExchangeSegmentID int
+);
+create table Master_Equity (
+    Equity_ID serial primary key,
+    Equity_ProductID int not null references Master_Products,
+    Equity_Series varchar(5),
+    Equity_FaceValue numeric(18, 4),
+    Equity_TradingLot numeric(18, 4),
+    Equity_ListingDate timestamp,
+    Equity_EffectiveDate timestamp,
+    Equity_TickerCode varchar(20),
+    Equity_ExchangeSegmentID int
 );
 create table Trans_IntArbRates (
     IntArbRates_ID serial primary key,
@@ -207,7 +219,8 @@ create table Master_CurrencyRate (
 create table tbl_master_contact (
     cnt_internalId varchar(20) primary key,
     cnt_firstName varchar(100) not null,
-    cnt_branchid int
+    cnt_branchid int,
+    cnt_UCC varchar(20)
 );
 create table tbl_master_groupmaster (
     gpm_id serial primary key,
@@ -220,5 +233,49 @@ create table tbl_trans_group (
 );
 create table tbl_master_contactdpdetails (
     dpd_cntId varchar(20) not null,
-    dpd_POA int not null default 0
+    dpd_POA int not null default 0,
+    dpd_DepositoryType varchar(10),
+    dpd_DPID varchar(16),
+    dpd_ClientID varchar(16)
+);
+
+-- Exchange trades imported from trade files, the settlement master, and the table the bulk trade
+-- file is loaded into first.
+create table Trans_ExchangeTrades (
+    ExchangeTrades_ID serial primary key,
+    ExchangeTrades_CompanyID varchar(20) not null,
+    ExchangeTrades_Segment int not null,
+    ExchangeTrades_TradeNumber varchar(30) not null,
+    ExchangeTrades_SecuritySymbol varchar(30),
+    ExchangeTrades_SecuritySeries varchar(5),
+    ExchangeTrades_BuySell varchar(1),
+    ExchangeTrades_Quantity numeric(18, 4),
+    ExchangeTrades_Price numeric(18, 4),
+    ExchangeTrades_CustomerUCC varchar(20),
+    ExchangeTrades_CustomerID varchar(20),
+    ExchangeTrades_TradeDate timestamp,
+    ExchangeTrades_OrderNumber varchar(30),
+    ExchangeTrades_SettlementNumber varchar(20),
+    ExchangeTrades_ProductID int,
+    ExchangeTrades_DPID varchar(16),
+    ExchangeTrades_DPClientID varchar(16),
+    ExchangeTrades_ModifyUser varchar(20)
+);
+create table Master_Settlements (
+    Settlements_ID serial primary key,
+    Settlements_Number varchar(20) not null,
+    Settlements_TypeSuffix varchar(2),
+    Settlements_ExchangeSegmentID int
+);
+create table TempTableTrade (
+    Trd_TradeNumber text,
+    Trd_Symbol text,
+    Trd_Series text,
+    Trd_BuySell text,
+    Trd_Quantity text,
+    Trd_Price text,
+    Trd_ClientCode text,
+    Trd_EntryDate text,
+    Trd_OrderNumber text,
+    Trd_SettlementNumber text
 );

@@ -80,6 +80,16 @@ public class Site
         return r.Content.ReadAsStringAsync().Result;
     }
 
+    /// <summary>Posts the current page back as a multipart form with one file.</summary>
+    public string PostBackFile(Dictionary<string, string> fields, string fileField, string fileName, string content)
+    {
+        var form = new MultipartFormDataContent();
+        foreach (var f in State(fields)) form.Add(new StringContent(f.Value), f.Key);
+        form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(content)), fileField, fileName);
+        Html = http.PostAsync(url, form).Result.Content.ReadAsStringAsync().Result;
+        return Html;
+    }
+
     /// <summary>Posts the current page back and returns the raw answer, for downloads.</summary>
     public HttpResponseMessage PostBackRaw(Dictionary<string, string> fields, string eventTarget)
     {
