@@ -279,3 +279,20 @@ create table TempTableTrade (
     Trd_OrderNumber text,
     Trd_SettlementNumber text
 );
+
+-- Issuer companies, and the lines of the exchange's security file kept for the missing products.
+create table Master_Companies (
+    Company_ID serial primary key,
+    Company_Name varchar(200) not null
+);
+create table TempTableAll (
+    Token text,
+    Symbol text,
+    Series text,
+    CmpName text,
+    ISIN text,
+    FaceValue text,
+    LotSize text,
+    ListingDate text,
+    IssuseStrtDate text
+);
