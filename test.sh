@@ -16,7 +16,7 @@ trap stop EXIT
 if ! ./build.sh || ! ./start.sh; then echo "0 passed, 1 failed"; exit 1; fi
 dotnet test tests --nologo > .run/test.log 2>&1
 rc=$?
-grep -E "^\s+(Failed|Error Message|Stack Trace)|^\s+at |Assert" .run/test.log | head -200
+grep -E -A3 "^\s+Failed |Error Message" .run/test.log | head -200
 summary=$(grep -oE "Failed: +[0-9]+, Passed: +[0-9]+" .run/test.log | tail -1)
 failed=$(echo "$summary" | grep -oE "Failed: +[0-9]+" | grep -oE "[0-9]+")
 passed=$(echo "$summary" | grep -oE "Passed: +[0-9]+" | grep -oE "[0-9]+")

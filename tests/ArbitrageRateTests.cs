@@ -7,7 +7,7 @@ public class ArbitrageRateTests
 
     public ArbitrageRateTests()
     {
-        Site.Sql("delete from Trans_IntArbRates; delete from Master_Products; delete from Master_Exchange");
+        Site.Sql("delete from Trans_IntArbRates; delete from Master_Equity; delete from Master_Products; delete from Master_Exchange");
         Site.Sql("insert into Master_Exchange (Exchange_shortname) values ('NSE'), ('BSE'); insert into Master_Products (Products_Name, Products_ShortName, Products_ExchangeSegmentID) values ('Nifty Index', 'NIFTY', 1), ('Nifty Other Segment', 'NIFTY2', 3)");
         asset = Convert.ToInt32(Site.Scalar("select Products_ID from Master_Products where Products_ShortName = 'NIFTY'"));
         nse = Convert.ToInt32(Site.Scalar("select Exchange_id from Master_Exchange where Exchange_shortname = 'NSE'"));

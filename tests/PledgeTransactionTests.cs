@@ -7,7 +7,7 @@ public class PledgeTransactionTests
 
     public PledgeTransactionTests()
     {
-        Site.Sql("delete from trans_demattransactions; delete from master_dpaccounts where DPAccounts_ID in (21, 22); delete from tbl_master_contact where cnt_internalId like 'CLP%'; delete from Master_Products");
+        Site.Sql("delete from trans_demattransactions; delete from master_dpaccounts where DPAccounts_ID in (21, 22); delete from tbl_master_contact where cnt_internalId like 'CLP%'; delete from Master_Equity; delete from Master_Products");
         Site.Sql(@"insert into master_dpaccounts (DPAccounts_ID, DPACCounts_CompanyID, DPACCounts_ExchangeSegmentID, DPACCounts_DPID, DPACCounts_ClientID,
             DPACCounts_AccountType, DPACCounts_ShortName) values (21, 'COR0000001', 0, '12033200', '00000021', '[MRGINP]', 'Margin Pledge Pool'),
             (22, 'COR0000001', 0, '12033200', '00000022', '[MRGINR]', 'Margin Repledge Pool')");
