@@ -327,19 +327,14 @@ static class Rewrite
 
     static string Convert121(string sql)
     {
-        var m = Regex.Match(sql, @"\bconvert\s*\(\s*n?varchar\s*(\(\s*\d+\s*\))?\s*,", RegexOptions.IgnoreCase);
-        while (m.Success)
+        var rx = new Regex(@"\bconvert\s*\(\s*n?varchar\s*(\(\s*\d+\s*\))?\s*,", RegexOptions.IgnoreCase);
+        for (var m = rx.Match(sql); m.Success; m = rx.Match(sql, m.Index + 1))
         {
             int end = Close(sql, m.Index + m.Length);
             string inner = sql.Substring(m.Index + m.Length, end - m.Index - m.Length);
             var style = Regex.Match(inner, @",\s*121\s*$");
             if (style.Success)
-            {
-                string repl = "to_char(" + inner.Substring(0, style.Index) + ", 'YYYY-MM-DD HH24:MI:SS.MS')";
-                sql = sql.Substring(0, m.Index) + repl + sql.Substring(end + 1);
-            }
-            m = Regex.Match(sql, @"\bconvert\s*\(\s*n?varchar\s*(\(\s*\d+\s*\))?\s*,", RegexOptions.IgnoreCase);
-            if (!style.Success) break;
+                sql = sql.Substring(0, m.Index) + "to_char(" + inner.Substring(0, style.Index) + ", 'YYYY-MM-DD HH24:MI:SS.MS')" + sql.Substring(end + 1);
         }
         return sql;
     }
