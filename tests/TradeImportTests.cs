@@ -32,11 +32,12 @@ public class TradeImportTests
     [Theory]
     [InlineData("1", "C_13579_TRD_10122026.csv", "C_memcode_TRD_DDMMYYYY.csv")]
     [InlineData("2", "10122026_13579_1_P.txt", "DDMMYYYY_memcode_1_P.txt")]
+    [InlineData("14", "rts_trades.csv", "RTS Csv File")]
     public void ImportFromThePageEndsInTheExpiryMessage(string format, string file, string hint)
     {
         var site = Picked(format);
         Assert.Contains(hint, site.Html);
-        var content = format == "1" ? Header + Trades("10 Dec 2026") : Trades("10 Dec 2026", "|");
+        var content = format != "2" ? Header + Trades("10 Dec 2026") : Trades("10 Dec 2026", "|");
         site.PostBackFile(new() { ["ddlFileList"] = format, ["BtnSave"] = "Import" }, "OFDSelectFile", file, content);
         Assert.Contains("<span id=\"importstatus\">The product has expired", site.Html);
         Assert.Equal(0L, Site.Scalar("select count(*) from Trans_ExchangeTrades"));
@@ -53,15 +54,17 @@ public class TradeImportTests
     }
 
     /// <summary>Calls a format's procedure as the page does, but with a later expiry date; answers LockMsg and the tables.</summary>
-    static (string LockMsg, List<DataTable> Tables) Import(string procedure, string content)
+    static (string LockMsg, List<DataTable> Tables) Import(string procedure, string content, string expireDate = "2099-12-31")
     {
+        var module = procedure.StartsWith("SP_INSUP_TradeODIN") ? "Module => 'InsertTradeData', " : "";
         var path = "/var/lib/erp/sqlfiles/test_trades.txt";
         File.WriteAllText(path, content);
         using var c = new NpgsqlConnection(Site.Db);
         c.Open();
         using var tx = c.BeginTransaction();
-        var call = new NpgsqlCommand("select * from " + procedure + "(ModifyUser => '1', ExcSegmt => 1, FilePath => @p, ExchangeTrades_CompanyID => 'COR0000001', LckTradeDate => '1900-01-01', ExpireDate => '2099-12-31')", c, tx);
+        var call = new NpgsqlCommand("select * from " + procedure + "(" + module + "ModifyUser => '1', ExcSegmt => 1, FilePath => @p, ExchangeTrades_CompanyID => 'COR0000001', LckTradeDate => '1900-01-01', ExpireDate => @e)", c, tx);
         call.Parameters.AddWithValue("p", path.Replace('/', '\\'));
+        call.Parameters.AddWithValue("e", DateOnly.Parse(expireDate));
         var row = new object[4];
         using (var r = call.ExecuteReader()) { r.Read(); r.GetValues(row); }
         var tables = new List<DataTable>();
@@ -108,6 +111,27 @@ public class TradeImportTests
         Assert.Null(lockMsg);
         Assert.Equal("Settlements_Number", tables[0].Columns[0].ColumnName);
         Assert.Equal("2026235", tables[0].Rows.Cast<DataRow>().Single()[0]);
+        Assert.Equal(0L, Site.Scalar("select count(*) from Trans_ExchangeTrades"));
+    }
+
+    [Fact]
+    public void OdinFileGoesThroughTheCheckThenTheImport()
+    {
+        var (lockMsg, tables) = Import("SP_INSUP_TradeODINCHECK", Trades("10 Dec 2026"));
+        Assert.Null(lockMsg);
+        Assert.Equal(0L, tables[0].Rows[0]["Imported"]);
+        Assert.Null(Import("SP_INSUP_TradeODIN", Trades("10 Dec 2026")).LockMsg);
+        Assert.Equal(3L, Site.Scalar("select count(*) from Trans_ExchangeTrades where ExchangeTrades_TradeDate::date = '2026-12-10'"));
+    }
+
+    [Theory]
+    [InlineData("Import_TradeNSECM_Neat", "1004,INFY,EQ,1,10,1500,UCC001\n", "2099-12-31", "A trade of the file has no readable date and time")]
+    [InlineData("Import_TradeNSECM_Neat", "1004,INFY,EQ,1,10,1500,UCC001,08 Dec 2026 09:15:00,5004,2026236\n", "2026-12-06", "The product has expired: trades after 06-12-2026")]
+    [InlineData("SP_INSUP_TradeODINCHECK", "1004,INFY,EQ,1,10,1500,UCC001,08 Dec 2026 09:15:00,5004,2026236\n", "2026-12-06", "The product has expired: trades after 06-12-2026")]
+    public void UnreadableTradeTimeOrTradesPastTheExpiryDateGiveALockMessageAndStoreNothing(string procedure, string extraLine, string expireDate, string message)
+    {
+        var (lockMsg, _) = Import(procedure, Trades("05 Dec 2026") + extraLine, expireDate);
+        Assert.StartsWith(message, lockMsg);
         Assert.Equal(0L, Site.Scalar("select count(*) from Trans_ExchangeTrades"));
     }
 }

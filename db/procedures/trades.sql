@@ -52,12 +52,15 @@ returns table (trade_no text, symbol text, series text, buy_sell text, quantity 
     where lower(l.procedure_name) = lower(read_trade_file.procedure_name) and n > l.header_lines and trim(line) <> ''
 $$;
 
--- The lock and expiry checks of a file's trade date: the message that stops the import, or null.
-create or replace function trade_lock_message(trade_date date, LckTradeDate date, ExpireDate date) returns text language sql immutable as $$
-    select case when trade_date <= LckTradeDate then 'Trades up to ' || to_char(LckTradeDate, 'DD-MM-YYYY') || ' are locked: the trades of '
-                                                     || to_char(trade_date, 'DD-MM-YYYY') || ' can not be imported.'
-                when trade_date > ExpireDate or ExpireDate is null then 'The product has expired: trades after '
+-- The lock and expiry checks of a file's trade times: a time that can't be read stops the file, the earliest
+-- date is checked against the lock date and the latest against the expiry date. The message that stops the import, or null.
+create or replace function trade_lock_message(times timestamp[], LckTradeDate date, ExpireDate date) returns text language sql immutable as $$
+    select case when array_position(times, null) is not null then 'A trade of the file has no readable date and time: the file can not be imported.'
+                when min(t)::date <= LckTradeDate then 'Trades up to ' || to_char(LckTradeDate, 'DD-MM-YYYY') || ' are locked: the trades of '
+                                                     || to_char(min(t), 'DD-MM-YYYY') || ' can not be imported.'
+                when max(t)::date > ExpireDate or ExpireDate is null then 'The product has expired: trades after '
                                                      || coalesce(to_char(ExpireDate, 'DD-MM-YYYY'), '-') || ' can not be imported.' end
+    from unnest(times) t
 $$;
 
 create or replace function trade_series(series text) returns text language sql immutable as
@@ -109,7 +112,7 @@ begin
            trim(Trd_ClientCode), to_timestamp(trim(Trd_EntryDate), 'DD Mon YYYY HH24:MI:SS')::timestamp, trim(Trd_OrderNumber), trim(Trd_SettlementNumber)
     from TempTableTrade where lower(procedure_name) = 'csvbulkimporttrade';
     select min(trade_time)::date into trade_date from file_trades;
-    "LockMsg" := trade_lock_message(trade_date, LckTradeDate, ExpireDate);
+    "LockMsg" := trade_lock_message(array(select trade_time from file_trades), LckTradeDate, ExpireDate);
     if "LockMsg" is not null then return; end if;
     if exists (select 1 from Master_Settlements where Settlements_Number in (select settlement from file_trades)
                group by Settlements_Number having count(*) > 1) then
@@ -169,7 +172,7 @@ declare
 begin
     create temp table file_trades on commit drop as select * from read_trade_file('Update_NSETrades', FilePath);
     select min(trade_time)::date into trade_date from file_trades;
-    "LockMsg" := trade_lock_message(trade_date, LckTradeDate, ExpireDate);
+    "LockMsg" := trade_lock_message(array(select trade_time from file_trades), LckTradeDate, ExpireDate);
     if "LockMsg" is not null then return; end if;
     update Trans_ExchangeTrades t set ExchangeTrades_CustomerUCC = f.client,
         ExchangeTrades_CustomerID = (select c.cnt_internalId from tbl_master_contact c where c.cnt_UCC = f.client limit 1),
@@ -186,12 +189,13 @@ end $$;
 create or replace function SP_INSUP_TradeODINCHECK(Module text, ModifyUser text, ExcSegmt int, FilePath text, ExchangeTrades_CompanyID text,
     LckTradeDate date, ExpireDate date, out "LockMsg" text, out imported refcursor) language plpgsql as $$
 declare
-    trade_date date := (select min(trade_time)::date from read_trade_file('SP_INSUP_TradeODIN', FilePath));
+    times timestamp[] := array(select trade_time from read_trade_file('SP_INSUP_TradeODIN', FilePath));
 begin
-    "LockMsg" := trade_lock_message(trade_date, LckTradeDate, ExpireDate);
+    "LockMsg" := trade_lock_message(times, LckTradeDate, ExpireDate);
     if "LockMsg" is not null then return; end if;
-    open imported for select count(*) as "Imported" from Trans_ExchangeTrades
-        where ExchangeTrades_Segment = ExcSegmt and ExchangeTrades_CompanyID = SP_INSUP_TradeODINCHECK.ExchangeTrades_CompanyID and ExchangeTrades_TradeDate::date = trade_date;
+    open imported for select count(*) as "Imported" from Trans_ExchangeTrades t
+        where t.ExchangeTrades_Segment = ExcSegmt and t.ExchangeTrades_CompanyID = SP_INSUP_TradeODINCHECK.ExchangeTrades_CompanyID
+          and t.ExchangeTrades_TradeDate::date = (select min(d)::date from unnest(times) d);
 end $$;
 
 create or replace function SP_INSUP_TradeODIN(Module text, ModifyUser text, ExcSegmt int, FilePath text, ExchangeTrades_CompanyID text,

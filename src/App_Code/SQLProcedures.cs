@@ -19,14 +19,15 @@ public static class SQLProcedures
         }
     }
 
-    /// <summary>The procedure's command; a null name ends the arrays.</summary>
+    /// <summary>The procedure's command; a null name (a slot the caller left unused) is skipped.</summary>
     static SqlCommand Command(string procedure, string[] names, string[] types, string[] values)
     {
         SqlCommand cmd = new SqlCommand(procedure);
         cmd.CommandType = CommandType.StoredProcedure;
         cmd.CommandTimeout = 0;
-        for (int i = 0; i < names.Length && names[i] != null; i++)
+        for (int i = 0; i < names.Length; i++)
         {
+            if (names[i] == null) continue;
             SqlParameter p = cmd.Parameters.Add("@" + names[i], TypeOf(types[i]));
             p.Value = values[i] == null ? (object)DBNull.Value : values[i];
         }

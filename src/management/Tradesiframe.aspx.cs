@@ -1438,36 +1438,36 @@ public partial class management_Tradesiframe : System.Web.UI.Page
                     {
                         ClearArray();
 
-                        InputName[0] = "ModifyUser";
-                        InputName[1] = "ExcSegmt";
-                        InputName[2] = "FilePath";
-                        InputName[3] = "ExchangeTrades_CompanyID";
-                        InputName[4] = "LckTradeDate";
-                        InputName[5] = "ExpireDate";
+                        InputName[1] = "ModifyUser";
+                        InputName[2] = "ExcSegmt";
+                        InputName[3] = "FilePath";
+                        InputName[4] = "ExchangeTrades_CompanyID";
+                        InputName[5] = "LckTradeDate";
+                        InputName[6] = "ExpireDate";
 
-                        InputType[0] = "V";
-                        InputType[1] = "I";
-                        InputType[2] = "V";
-                        InputType[3] = "C";
-                        InputType[4] = "D";
+                        InputType[1] = "V";
+                        InputType[2] = "I";
+                        InputType[3] = "V";
+                        InputType[4] = "C";
                         InputType[5] = "D";
+                        InputType[6] = "D";
 
-                        InputValue[0] = Session["userid"].ToString();
-                        InputValue[1] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
-                        InputValue[2] = saveFilePath.ToString().Trim();
-                        InputValue[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+                        InputValue[1] = Session["userid"].ToString();
+                        InputValue[2] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
+                        InputValue[3] = saveFilePath.ToString().Trim();
+                        InputValue[4] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
 
                         if (Session["LCKTRADE"] != null)
                         {
-                            InputValue[4] = (Convert.ToDateTime(Session["LCKTRADE"])).ToString("yyyy-MM-dd");
+                            InputValue[5] = (Convert.ToDateTime(Session["LCKTRADE"])).ToString("yyyy-MM-dd");
                         }
                         else
                         {
-                            InputValue[4] = "1900-01-01";
+                            InputValue[5] = "1900-01-01";
 
                         }
 
-                        InputValue[5] = (Convert.ToDateTime(Session["ExpireDate"])).ToString("yyyy-MM-dd");
+                        InputValue[6] = (Convert.ToDateTime(Session["ExpireDate"])).ToString("yyyy-MM-dd");
                         ds = SQLProcedures.SelectProcedureArrDS("TradeImport_RTSCMCsv", InputName, "LockMsg", InputType, "V", InputValue, ref OutPut);
 
                         if (OutPut != "")
