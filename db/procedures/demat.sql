@@ -75,12 +75,13 @@ end $$;
 -- The holdings of the release-from account (ReleaseAcDetails "id~..."): what demat transactions moved into
 -- it less what moved out, per client, scrip and pledge reference, for the chosen clients ('ALL' or a quoted
 -- list), scrips ('ALL' or product ids) and branches or groups (GrpType BRANCH or a group type; GrpId 'ALL'
--- or ids). Columns 0 to 8 are what the export renames; the four after them it removes.
+-- or ids). Columns 0 to 8 are what the export renames; the four after them it removes. ClientUcc is the
+-- client's UCC, CustomerID the internal id that processing writes.
 create or replace function Report_DeliveryProcessing(Finyear text, CompanyID text, Client text, branchhiearchy text,
     Scrip text, GrpId text, GrpType text, ReleaseAcDetails text, SegmentID text default null, PayoutDate text default null,
     "Type" text default null, ActType text default null)
 returns table ("GrpName" text, "ClientName" text, "ClientUcc" text, "ScripName" text, "Isin" text, "SegID" text,
-    "Reference" text, "ProductID" text, "ReleaseQty" text, "SegName" text, "Quantity" numeric, "OriginalQuantity" numeric, "DpAcId" int)
+    "Reference" text, "ProductID" text, "ReleaseQty" text, "SegName" text, "Quantity" numeric, "OriginalQuantity" numeric, "DpAcId" int, "CustomerID" text)
 language sql stable as $$
     with account as (select split_part(ReleaseAcDetails, '~', 1)::int id),
     moves as (
@@ -92,7 +93,7 @@ language sql stable as $$
           and DematTransactions_CompanyID = CompanyID),
     holdings as (select cust, prod, isin, seg, ref, sum(qty) qty from moves group by 1, 2, 3, 4, 5 having sum(qty) > 0),
     grouped as (
-        select h.*, c.cnt_firstName, case when GrpType = 'BRANCH' then b.branch_description else g.gpm_Description end grp
+        select h.*, c.cnt_firstName, c.cnt_UCC, case when GrpType = 'BRANCH' then b.branch_description else g.gpm_Description end grp
         from holdings h
         join tbl_master_contact c on c.cnt_internalId = h.cust
         left join tbl_master_branch b on b.branch_id = c.cnt_branchid
@@ -103,9 +104,9 @@ language sql stable as $$
           and case when GrpType = 'BRANCH' then
                    c.cnt_branchid::text = any (string_to_array(replace(case when GrpId = 'ALL' then branchhiearchy else GrpId end, ' ', ''), ','))
               else g.gpm_id is not null and (GrpId = 'ALL' or g.gpm_id::text = any (string_to_array(replace(GrpId, ' ', ''), ','))) end)
-    select coalesce(g.grp, ''), g.cnt_firstName, g.cust, coalesce(rtrim(p.Products_Name), ''), g.isin, g.seg::text,
-           coalesce(g.ref, ''), g.prod::text, trim(to_char(g.qty, 'FM999999999990.####'), '.'), coalesce(s.exch_membershipType, ''),
-           g.qty, g.qty, (select id from account)
+    select coalesce(g.grp, ''), g.cnt_firstName, g.cnt_UCC, coalesce(rtrim(p.Products_Name), ''), g.isin, g.seg::text,
+           coalesce(g.ref, ''), g.prod::text, trim_scale(g.qty)::text, coalesce(s.exch_membershipType, ''),
+           g.qty, g.qty, (select id from account), g.cust
     from grouped g
     left join Master_Products p on p.Products_ID = g.prod
     left join tbl_master_companyExchange s on s.exch_internalId = g.seg

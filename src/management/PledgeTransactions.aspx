@@ -8,8 +8,6 @@
         function $id(id) { return document.getElementById(id); }
 
         function Page_Load() {
-            $id('divResult').style.display = 'none';
-            $id('divPick').style.display = 'none';
             GroupRows();
             height();
         }
@@ -90,7 +88,7 @@
         <asp:HiddenField ID="HiddenField_Scrip" runat="server" />
         <asp:HiddenField ID="HiddenField_Group" runat="server" />
         <asp:HiddenField ID="HiddenField_Branch" runat="server" />
-        <div id="divPick">
+        <div id="divPick" style="display:none">
             <span id="lblPickKind"></span>: <input type="text" id="txtPick" autocomplete="off" onkeyup="CallAjax(this,'GenericAjaxList',event,PickQuery())" />
             <input type="hidden" id="txtPick_hidden" />
             <input type="button" value="Add" onclick="AddPick()" /> <input type="button" value="Done" onclick="DonePick()" />
@@ -101,7 +99,7 @@
         <asp:Button ID="btnTrsferTo" runat="server" OnClick="btnTrsferTo_Click" style="display:none" />
         <asp:Button ID="btnhide" runat="server" OnClick="btnhide_Click" style="display:none" />
         <asp:Button ID="btnshow" runat="server" Text="Show" OnClick="btnshow_Click" />
-        <div id="divResult">
+        <div id="divResult" style="display:none">
             <div id="divdisplay" runat="server"></div>
             <asp:Button ID="btnProcessing1" runat="server" Text="Process" OnClick="btnProcessing1_Click" />
             <asp:GridView ID="grdInterAcTransfer" runat="server" AutoGenerateColumns="false"
@@ -110,7 +108,7 @@
                     <asp:TemplateField><ItemTemplate><asp:CheckBox ID="chkSelected" runat="server" /></ItemTemplate></asp:TemplateField>
                     <asp:BoundField DataField="GrpName" HeaderText="Branch/Group" />
                     <asp:TemplateField HeaderText="Client"><ItemTemplate>
-                        <%# Eval("ClientName") %> <asp:Label ID="lblCustomerID" runat="server" Text='<%# Eval("ClientUcc") %>' />
+                        <%# Eval("ClientName") %> <%# Eval("ClientUcc") %> <asp:Label ID="lblCustomerID" runat="server" Text='<%# Eval("CustomerID") %>' style="display:none" />
                     </ItemTemplate></asp:TemplateField>
                     <asp:TemplateField HeaderText="Scrip"><ItemTemplate>
                         <%# Eval("ScripName") %> <asp:Label ID="lblProductid" runat="server" Text='<%# Eval("ProductID") %>' style="display:none" />
