@@ -69,7 +69,9 @@ function IssueEnd(s) {
     if (s.cpDataExists.substring(0, at) == '1') NextSlip();
 }
 
+// The grid keeps the last callback's cp... values: clear them, so that SignEnd sees only this answer's.
 function ShowSign() {
+    delete gridSign.cpBenID; delete gridSign.cpTranDateValue; delete gridSign.cpLedgerBalance;
     gridSign.PerformCallback('show');
 }
 
