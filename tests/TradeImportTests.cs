@@ -45,6 +45,21 @@ public class TradeImportTests
     }
 
     [Fact]
+    public void FailedImportLeavesNoCopyOfTheFileAndTheUploadFolderIsNotServed()
+    {
+        var site = Picked("2");
+        site.PostBackFile(new() { ["ddlFileList"] = "2", ["BtnSave"] = "Import" }, "OFDSelectFile", "10122026_13579_2_P.txt", "");
+        Assert.Contains("Error importing. Please try again", site.Html);
+        Assert.False(File.Exists(Path.Combine(Site.ProjectRoot, "src/ExportFiles/TradeFiles/10122026_13579_2_P.txt")));
+        Assert.False(File.Exists("/var/lib/erp/sqlfiles/10122026_13579_2_P.txt"));
+
+        var waiting = Path.Combine(Site.ProjectRoot, "src/ExportFiles/TradeFiles/waiting.csv");
+        File.WriteAllText(waiting, Header);
+        try { Assert.DoesNotContain("TradeNo", new Site().Get("ExportFiles/TradeFiles/waiting.csv")); }
+        finally { File.Delete(waiting); }
+    }
+
+    [Fact]
     public void FileDatedOnOrBeforeTheLockDateGivesTheLockMessage()
     {
         var site = Picked("4");

@@ -49,6 +49,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string saveFilePath = null;
         try
         {
             string path = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
@@ -60,7 +61,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page
 
 
             FileInfo securitycsv = new FileInfo(UploadPath);
-            string saveFilePath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], postedFileName);
+            saveFilePath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], postedFileName);
 
 
             FFIXCSV = new FileInfo(UploadPath);
@@ -1508,6 +1509,16 @@ public partial class management_Tradesiframe : System.Web.UI.Page
             importstatus.Text = HttpUtility.HtmlEncode(ec.Message.ToString()) + "<br>";
             importstatus.Text += "Error importing. Please try again";
 
+            if (File.Exists(UploadPath))
+            {
+                File.Delete(UploadPath);
+            }
+
+            if (File.Exists(saveFilePath))
+            {
+                File.Delete(saveFilePath);
+            }
+
 
 
         }
@@ -1825,13 +1836,16 @@ public partial class management_Tradesiframe : System.Web.UI.Page
         w.Write(sb);
         w.Close();
 
-        BulkImportPID();
+        if (!BulkImportPID())
+        {
+            return;
+        }
         importstatus.Text = "Data Updated Successfully";
         lblYesNo.Text = "";
         trYesNo.Style["display"] = "none";
     }
 
-    public void BulkImportPID()
+    public bool BulkImportPID()
     {
         ClearArray();
         path = Path.GetFullPath(ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "\\updatedfile\\security.txt");
@@ -1849,10 +1863,14 @@ public partial class management_Tradesiframe : System.Web.UI.Page
 
             SQLProcedures.SelectProcedureArr("CsvBulkImportPID", InputName, InputType, InputValue);
         }
-        catch (Exception)
+        catch (Exception ec)
         {
+            importstatus.Text = HttpUtility.HtmlEncode(ec.Message.ToString()) + "<br>";
+            importstatus.Text += "Error importing. Please try again";
+            return false;
         }
         FetchDataTxt();
+        return true;
 
     }
 
