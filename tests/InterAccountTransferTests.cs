@@ -107,6 +107,7 @@ public class InterAccountTransferTests
         site.Get(Page);
         var form = Form(); form["Clients"] = "rdbClientSelected"; form.Remove("btnShow");
         Assert.Equal("Clients~'CLT0000012';Bala Iyer", site.Callback("__Page", "Clients~CLT0000012;Bala Iyer", form).Split('|').Last());
+        Site.SignedIn(1).Get(Page);
         form["btnShow"] = "Show";
         site.PostBack(form);
         Assert.Contains("Bala Iyer", site.Html);
@@ -121,12 +122,13 @@ public class InterAccountTransferTests
         {
             var site = Site.SignedIn(1);
             site.Get("management/InterAccountTransfer.aspx");
+            Assert.Contains("<option selected=\"selected\" value=\"O\">--Select--</option>", site.Html);
             var form = Form(); form.Remove("btnShow"); form["cmbSourceAc"] = "BRKR00001";
             site.PostBack(form, "cmbSourceAc");
             var target = System.Text.RegularExpressions.Regex.Match(site.Html, "<select name=\"cmbTargetAc\".*?</select>", System.Text.RegularExpressions.RegexOptions.Singleline).Value;
             Assert.Contains("Brokers Payable", target);
             Assert.DoesNotContain("SYSTM00002", target);
-            Assert.Contains("value=\"O\">--Select--</option>", site.Html);
+            Assert.Contains("<option selected=\"selected\" value=\"O\">--Select--</option>", site.Html);
             Assert.Contains("<script language='JavaScript'>Page_Load();</script>", site.Html);
         }
         finally { Site.Sql("delete from Master_MainAccount where MainAccount_AccountCode = 'BRKR00001'"); }

@@ -22,7 +22,7 @@
 
         var messages = {
             b: 'No Record Found.',
-            c: 'Portion can not be more than 100.',
+            c: 'Portion must be from 0 to 100.',
             d: 'Portion must be a whole number.',
             e: 'Residual account can not be the same as the target account.',
             f: 'Choose a residual account, or a target currency other than the active one.',

@@ -14,9 +14,10 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
 
     Converter oDbConverter = new Converter();
 
-    private static string Branch;
-    private static string Clients;
-    private static string Group = null;
+    // The selections live in the user's session: the callback sets them and a later postback reads them.
+    private string Branch { get { return (string)Session["InterAccountTransfer_Branch"]; } set { Session["InterAccountTransfer_Branch"] = value; } }
+    private string Clients { get { return (string)Session["InterAccountTransfer_Clients"]; } set { Session["InterAccountTransfer_Clients"] = value; } }
+    private string Group { get { return (string)Session["InterAccountTransfer_Group"]; } set { Session["InterAccountTransfer_Group"] = value; } }
     int NoofRowsAffect;
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -424,7 +425,7 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
         {
             Portion = Convert.ToInt32(txtSourceAmount.Text);
         }
-        if (Portion > 100)
+        if (Portion > 100 || Portion < 0)
         {
             ScriptManager.RegisterStartupScript(this, this.GetType(), "JS", "AfterShow('c')", true);
             txtSourceAmount.Focus();
@@ -665,8 +666,14 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
         cmd.Parameters.AddWithValue("@compID", Session["LastCompany"].ToString());
         cmd.Parameters.AddWithValue("@Type", type);
         cmd.Parameters.AddWithValue("@ActiveCurrency", Session["ActiveCurrency"].ToString().Split('~')[0]);
-        NoofRowsAffect = cmd.ExecuteNonQuery();
-        conn.Close();
+        try
+        {
+            NoofRowsAffect = cmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            conn.Close();
+        }
         // The success alert depends on a positive affected-row count from the procedure.
         if (NoofRowsAffect > 0)
         {
@@ -776,7 +783,7 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
         cmbResidualTargetAc.DataBind();
         cmbResidualTargetAc.SelectedValue = "O";
         cmbResidualTargetAc.Items.Insert(Convert.ToInt32(dtAccount.Rows.Count), new ListItem("--Select--", "O"));
-        cmbResidualTargetAc.SelectedIndex = 1;
+        cmbResidualTargetAc.SelectedIndex = dtAccount.Rows.Count;
 
 
     }
@@ -801,7 +808,7 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
         cmbResidualTargetAc.DataSource = dtAccount;
         cmbResidualTargetAc.DataBind();
         cmbResidualTargetAc.Items.Insert(Convert.ToInt32(dtAccount.Rows.Count), new ListItem("--Select--", "O"));
-        cmbResidualTargetAc.SelectedIndex = 1;
+        cmbResidualTargetAc.SelectedIndex = dtAccount.Rows.Count;
         Page.ClientScript.RegisterStartupScript(this.GetType(), "Bind1234", "<script language='JavaScript'>Page_Load();</script>");
     }
 }
