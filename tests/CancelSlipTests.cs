@@ -42,6 +42,8 @@ public class CancelSlipTests
         Assert.Contains("\"d\":\"-1\"", Cancel("12033200~00011111~DIS~101~101~x"));
         Assert.Contains("\"d\":\"Negative Range\"", Cancel("12033200~00011111~DIS~A4~A1~x"));
         Assert.Contains("\"d\":\"-1\"", Cancel("12033200~00011111~DIS~ABC1~ABC4~x"));
+        Assert.Contains("\"d\":\"-1\"", Cancel("12033200~00011111~DIS~A1~B4~x"));
+        Assert.Contains("\"d\":\"-1\"", Cancel("12033200~00011111~DIS~A1~AB4~x"));
         Assert.Equal("I", Status(1));
         Assert.Contains("\"d\":\"0\"", Cancel("12033200~00022222~DIS~101~101~x"));
     }

@@ -44,12 +44,16 @@ public partial class management_frm_CancelSlip : System.Web.UI.Page
         {
             int dpLen = dpId.Length;
             int benLen = benId.Length;
+            if (dpLen < 2)
+            {
+                return "-1";
+            }
             string dp = dpId.Substring(1, dpLen - 1);
             if (int.TryParse(dp, out temp) == true)
             {
                 slipPrefix = dpId.Substring(0, 1);
                 slipFrom = dp;
-                slipTo = benId.Substring(1, benLen - 1);
+                slipTo = benId.StartsWith(slipPrefix) ? benId.Substring(1, benLen - 1) : "";
             }
             else
             {
@@ -58,7 +62,7 @@ public partial class management_frm_CancelSlip : System.Web.UI.Page
                 {
                     slipPrefix = dpId.Substring(0, 2);
                     slipFrom = dpId.Substring(2, dpLen - 2);
-                    slipTo = benId.Substring(2, benLen - 2);
+                    slipTo = benId.StartsWith(slipPrefix) ? benId.Substring(2, benLen - 2) : "";
                 }
                 else
                 {
@@ -67,6 +71,11 @@ public partial class management_frm_CancelSlip : System.Web.UI.Page
             }
         }
 
+        // The last slip needs the first one's prefix and a number after it.
+        if (!int.TryParse(slipTo, out temp))
+        {
+            return "-1";
+        }
         if (Convert.ToInt32(slipTo) - Convert.ToInt32(slipFrom) < 0)
         {
             return "Negative Range";
