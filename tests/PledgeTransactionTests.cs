@@ -77,6 +77,18 @@ public class PledgeTransactionTests
     }
 
     [Fact]
+    public void ProcessWithATickedRowWithoutAReleaseQuantityAsksForOneAndMovesNothing()
+    {
+        var site = Shown();
+        var form = Form();
+        form["grdInterAcTransfer$ctl02$chkSelected"] = "on"; form["grdInterAcTransfer$ctl02$txtReleaseQty"] = "";
+        form["btnProcessing1"] = "Process";
+        site.PostBack(form);
+        Assert.Contains("alertstatus('Enter a release quantity for each ticked row.');", site.Html);
+        Assert.Equal(0L, Site.Scalar("select count(*) from trans_demattransactions where DematTransactions_ownAccountS = 21"));
+    }
+
+    [Fact]
     public void ExportsToExcel()
     {
         var site = Shown();

@@ -315,6 +315,12 @@ public partial class management_PledgeTransactions : System.Web.UI.Page, System.
 
             CheckBox chkSelected = (CheckBox)row.FindControl("chkSelected");
 
+            decimal releaseQty;
+            if (chkSelected.Checked == true && !decimal.TryParse(txtReleaseQty.Text, out releaseQty))
+            {
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "alertstatus", "alertstatus('Enter a release quantity for each ticked row.');", true);
+                return;
+            }
             if (chkSelected.Checked == true && txtReleaseQty.Text.ToString().Trim() != "0")
             {
                 DataRow storedValuesRow = dt.NewRow();
@@ -370,9 +376,14 @@ public partial class management_PledgeTransactions : System.Web.UI.Page, System.
 
             cmd.Parameters.AddWithValue("@Segmentid", Session["usersegid"].ToString().Trim());
             cmd.CommandTimeout = 0;
-            Result = cmd.ExecuteNonQuery();
-
-            con.Close();
+            try
+            {
+                Result = cmd.ExecuteNonQuery();
+            }
+            finally
+            {
+                con.Close();
+            }
             if (Result > 0)
             {
                 ScriptManager.RegisterStartupScript(this, this.GetType(), "alertstatus", "alertstatus('Processing Successfully !!');", true);
