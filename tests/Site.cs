@@ -8,12 +8,13 @@ public class Site
     public const string Root = "http://127.0.0.1:8080/app/";
     public const string Db = "Host=127.0.0.1;Database=erp;Username=erp;Password=erp";
     readonly HttpClient http;
+    readonly CookieContainer cookies = new CookieContainer();
     public string Html = "";
     string url = "";
 
     public Site()
     {
-        http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true })
+        http = new HttpClient(new HttpClientHandler { CookieContainer = cookies, AllowAutoRedirect = true })
         { Timeout = TimeSpan.FromMinutes(5) };
     }
 
@@ -25,6 +26,12 @@ public class Site
         s.PostBack(new() { ["ddlUser"] = "1", ["ddlSegment"] = segment.ToString(), ["txtFinYear"] = "2026-2027", ["btnSignIn"] = "Sign in" });
         Assert.Contains("Signed in.", s.Html);
         return s;
+    }
+
+    /// <summary>Drops the session cookie, as when the session has expired.</summary>
+    public void ForgetSession()
+    {
+        foreach (Cookie c in cookies.GetCookies(new Uri(Root))) c.Expired = true;
     }
 
     public string Get(string path)

@@ -48,6 +48,17 @@ public class UnreconciledDematTests
     }
 
     [Fact]
+    public void CallbackAfterTheSessionHasEndedAnswersWithoutRows()
+    {
+        var site = Site.SignedIn(1);
+        site.Get(Page);
+        site.ForgetSession();
+        var answer = site.Callback("gridCustomer", "Ccust~s", new() { ["gridCustomer$ShowFilterRow"] = "0" });
+        Assert.StartsWith("0|", answer);
+        Assert.DoesNotContain("CLT0000001", answer);
+    }
+
+    [Fact]
     public void UserWhoseSegmentMenuLacksThePageIsTurnedAway()
     {
         Site.Sql("delete from tbl_master_companyExchange where exch_internalId = 9; delete from tbl_master_segment where seg_id = 9");

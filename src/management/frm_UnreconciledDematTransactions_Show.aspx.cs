@@ -29,6 +29,7 @@ public partial class management_frm_UnreconciledDematTransactions_Show : System.
         if (System.Web.HttpContext.Current.Session["userid"] == null)
         {
             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "SignOff", "<script>SignOff();</script>");
+            return;
         }
         seg = System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString();
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JS", "<script language='javascript'>pageload();</script>");
