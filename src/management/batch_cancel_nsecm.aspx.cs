@@ -376,6 +376,7 @@ public partial class management_batch_cancel_nsecm : System.Web.UI.Page, IRequir
             }
             catch (System.Exception)
             {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "errorJS", "<script>alert('This Batch could not be deleted');</script>");
             }
             finally
             {

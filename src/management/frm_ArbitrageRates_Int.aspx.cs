@@ -163,7 +163,8 @@ public partial class Management_ArbitrageRates_Int : System.Web.UI.Page
                     insert = InsertValue(exchangefrom, exchangeto);
                     string ID = JsEncode(id);
                     msg = "<script language='javascript'>window.opener.PopulateGrid('" + ID + "');window.close();</script>";
-                    this.ClientScript.RegisterStartupScript(this.GetType(), "JScript", msg);
+                    if (insert > 0)
+                        this.ClientScript.RegisterStartupScript(this.GetType(), "JScript", msg);
                     if (insert > 0)
                     {
                         alrt = "alert('Successfully Saved'); parent.editwin.close();";
@@ -184,7 +185,8 @@ public partial class Management_ArbitrageRates_Int : System.Web.UI.Page
                         insert = InsertValue(exchangefrom, exchangeto);
                         string ID = JsEncode(id);
                         msg = "<script language='javascript'>window.opener.PopulateGrid('" + ID + "');window.close();</script>";
-                        this.ClientScript.RegisterStartupScript(this.GetType(), "JScript", msg);
+                        if (insert > 0)
+                            this.ClientScript.RegisterStartupScript(this.GetType(), "JScript", msg);
                         if (insert > 0)
                         {
                             alrt = "alert('Successfully Saved'); parent.editwin.close();";
@@ -216,7 +218,8 @@ public partial class Management_ArbitrageRates_Int : System.Web.UI.Page
                     updated = oDBEngine.SetFieldValue("Trans_IntArbRates", "IntArbRates_Date='" + dtDate.Value + "',IntArbRates_AssetID='" + SqlSafe(txtasset_hidden.Text.Split('~')[0]) + "',IntArbRates_ExchangeFrom='" + SqlSafe(exchangefrom) + "',IntArbRates_ExchangeTo='" + SqlSafe(exchangeto) + "',IntArbRates_ExpiryFrom='" + dtExFrom.Value + "',IntArbRates_ExpiryTo='" + dtExTo.Value + "',IntArbRates_Rate='" + SqlSafe(txtRate.Text) + "',IntArbRates_HChrg='" + SqlSafe(txtHChrg.Text) + "',IntArbRates_Prm='" + SqlSafe(txtPrm.Text) + "',IntArbRates_FPrm='" + SqlSafe(txtFPrm.Text) + "'", "IntArbRates_ID='" + SqlSafe(id) + "'");
                     string ID = JsEncode(id);
                     msg = "<script language='javascript'>window.opener.PopulateGrid('" + ID + "');window.close();</script>";
-                    this.ClientScript.RegisterStartupScript(this.GetType(), "JScript", msg);
+                    if (updated > 0)
+                        this.ClientScript.RegisterStartupScript(this.GetType(), "JScript", msg);
                     if (updated > 0)
                     {
                         alrt = "alert('Successfully Saved'); parent.editwin.close();";
