@@ -79,73 +79,70 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
     /// </summary>
     public void RaiseCallbackEvent(string eventArgument)
     {
-        string strvalues = eventArgument.ToString();
+        string[] kindAndItems = eventArgument.Split('~');
 
-        string[] billarray = strvalues.Split('~');
-
-        string b = "";
+        string ids = "";
         string Allvalues = "";
         // Clients and Branch are reset on every callback but Group is not, so a group selection
         // survives a later branch or client callback.
         Clients = null;
         Branch = null;
         // Assumes a '~' is present; an argument without one throws here.
-        string[] splitsss = billarray[1].Split(',');
-        for (int p = 0; p < splitsss.Length; p++)
+        string[] items = kindAndItems[1].Split(',');
+        for (int p = 0; p < items.Length; p++)
         {
 
 
-            if (billarray[0] != "Clients")
+            if (kindAndItems[0] != "Clients")
             {
 
                 // Each item must contain a ';'. An item without one throws on the [1] index.
-                string[] splitedsss = splitsss[p].Split(';');
-                if (b == "")
+                string[] idAndName = items[p].Split(';');
+                if (ids == "")
                 {
-                    b = splitedsss[0];
-                    Allvalues = splitedsss[0] + ";" + splitedsss[1];
+                    ids = idAndName[0];
+                    Allvalues = idAndName[0] + ";" + idAndName[1];
                 }
                 else
                 {
-                    b = b + "," + splitedsss[0];
-                    Allvalues = Allvalues + "," + splitedsss[0] + ";" + splitedsss[1];
+                    ids = ids + "," + idAndName[0];
+                    Allvalues = Allvalues + "," + idAndName[0] + ";" + idAndName[1];
 
                 }
             }
             else
             {
-                string[] allvalue = splitsss[p].Split(';');
-                string vall = allvalue[0];
-                string[] selvalue = vall.Split('-');
+                string[] allvalue = items[p].Split(';');
+                string[] selvalue = allvalue[0].Split('-');
                 string clientId = selvalue[0].Replace("'", "''");
-                if (b == "")
+                if (ids == "")
                 {
-                    b = "'" + clientId + "'";
+                    ids = "'" + clientId + "'";
                     Allvalues = "'" + clientId + "';" + allvalue[1];
                 }
                 else
                 {
-                    b = b + ",'" + clientId + "'";
+                    ids = ids + ",'" + clientId + "'";
                     Allvalues = Allvalues + ",'" + clientId + "';" + allvalue[1];
                 }
             }
 
 
             // This is assigned inside the loop, so after the last item it holds the complete list.
-            if (billarray[0] == "Clients")
+            if (kindAndItems[0] == "Clients")
             {
-                Clients = b;
+                Clients = ids;
                 data = "Clients~" + Allvalues;
             }
-            else if (billarray[0] == "Group")
+            else if (kindAndItems[0] == "Group")
             {
-                Group = b;
-                data = "Group~" + b;
+                Group = ids;
+                data = "Group~" + ids;
             }
-            else if (billarray[0] == "Branch")
+            else if (kindAndItems[0] == "Branch")
             {
-                Branch = b;
-                data = "Branch~" + b;
+                Branch = ids;
+                data = "Branch~" + ids;
             }
 
 
@@ -454,12 +451,12 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
             }
         }
 
-        decimal amount = new decimal(0);
+        decimal amount = 0;
         // An empty start amount means 0. Together with DrCr it is passed to the procedure as the
         // balance threshold and its side.
         if (txtStartAmount.Text == "")
         {
-            amount = new decimal(0);
+            amount = 0;
         }
         else
         {
@@ -775,14 +772,14 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
         cmbTargetAc.DataBind();
         cmbTargetAc.SelectedValue = "SYSTM00002";
 
-        cmbTargetAc.Items.Insert(Convert.ToInt32(dtAccount.Rows.Count), new ListItem("Other Account", "O"));
+        cmbTargetAc.Items.Insert(dtAccount.Rows.Count, new ListItem("Other Account", "O"));
         cmbResidualTargetAc.Items.Clear();
         cmbResidualTargetAc.DataSource = dtAccount.DefaultView;
         cmbResidualTargetAc.DataValueField = "MainAccount_AccountCode";
         cmbResidualTargetAc.DataTextField = "MainAccount_Name";
         cmbResidualTargetAc.DataBind();
         cmbResidualTargetAc.SelectedValue = "O";
-        cmbResidualTargetAc.Items.Insert(Convert.ToInt32(dtAccount.Rows.Count), new ListItem("--Select--", "O"));
+        cmbResidualTargetAc.Items.Insert(dtAccount.Rows.Count, new ListItem("--Select--", "O"));
         cmbResidualTargetAc.SelectedIndex = dtAccount.Rows.Count;
 
 
@@ -807,7 +804,7 @@ public partial class management_InterAccountTransfer : System.Web.UI.Page, Syste
         cmbResidualTargetAc.Items.Clear();
         cmbResidualTargetAc.DataSource = dtAccount;
         cmbResidualTargetAc.DataBind();
-        cmbResidualTargetAc.Items.Insert(Convert.ToInt32(dtAccount.Rows.Count), new ListItem("--Select--", "O"));
+        cmbResidualTargetAc.Items.Insert(dtAccount.Rows.Count, new ListItem("--Select--", "O"));
         cmbResidualTargetAc.SelectedIndex = dtAccount.Rows.Count;
         Page.ClientScript.RegisterStartupScript(this.GetType(), "Bind1234", "<script language='JavaScript'>Page_Load();</script>");
     }

@@ -44,8 +44,7 @@ public partial class management_PledgeTransactions : System.Web.UI.Page, System.
 
     public void RaiseCallbackEvent(String eventArgument)
     {
-        string args = eventArgument.ToString();
-        string[] MainData = args.Split('~');
+        string[] MainData = eventArgument.Split('~');
         string[] Contents = MainData[1].Split(',');
         string ContentsNV, ContentsValue;
         ContentsNV = "";
@@ -337,8 +336,7 @@ public partial class management_PledgeTransactions : System.Web.UI.Page, System.
 
         //fetch pages
         string myurl = System.Web.HttpContext.Current.Request.Url.ToString();
-        string StrPage = myurl.ToString();
-        string[] strProductPage = StrPage.Split('/');
+        string[] strProductPage = myurl.Split('/');
         string pageName = strProductPage[5].Replace("'", "''");
         DataTable dtMenu = oDBEngine.GetDataTable("tbl_trans_menu ", "mnu_id ",
             " mnu_menuLink like '%" + pageName + "%' and mnu_segmentid='" + HttpContext.Current.Session["userlastsegment"] + "'");
