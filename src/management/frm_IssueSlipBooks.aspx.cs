@@ -54,33 +54,33 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
     [WebMethod]
     public static string GetContactName(string custid)
     {
-        string[] dateParamPair = new string[5];
-        string[] dateParamName = new string[5];
-        string[] dateParamValue = new string[5];
-        string[] ParamSecond;
-        ParamSecond = custid.Split('~');
+        string[] paramName = new string[5];
+        string[] paramType = new string[5];
+        string[] paramValue = new string[5];
+        string[] parts;
+        parts = custid.Split('~');
         string DpId = ""; string SlipFrom = ""; string BookFrom = ""; string BookTo = "";
-        if (ParamSecond[3] == "pre")
+        if (parts[3] == "pre")
         {
-            dateParamPair[0] = "DpId";
-            dateParamName[0] = "V";
-            dateParamValue[0] = ParamSecond[0];
+            paramName[0] = "DpId";
+            paramType[0] = "V";
+            paramValue[0] = parts[0];
 
-            dateParamPair[1] = "SlipType";
-            dateParamName[1] = "V";
-            dateParamValue[1] = ParamSecond[1];
-            dateParamPair[2] = "SlipNoPrefix";
-            dateParamName[2] = "V";
-            if (ParamSecond[2] != "")
+            paramName[1] = "SlipType";
+            paramType[1] = "V";
+            paramValue[1] = parts[1];
+            paramName[2] = "SlipNoPrefix";
+            paramType[2] = "V";
+            if (parts[2] != "")
             {
-                dateParamValue[2] = ParamSecond[2];
+                paramValue[2] = parts[2];
             }
             else
             {
-                dateParamValue[2] = "!";
+                paramValue[2] = "!";
             }
-            DataTable dt = SQLProcedures.SelectProcedureArr("ShowNxtSlip", dateParamPair,
-            dateParamName, dateParamValue);
+            DataTable dt = SQLProcedures.SelectProcedureArr("ShowNxtSlip", paramName,
+            paramType, paramValue);
             if (dt.Rows.Count > 0)
             {
                 SlipFrom = dt.Rows[0]["DPSlipsStock_SlipFrom"].ToString();
@@ -92,32 +92,32 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
             }
             return "s," + SlipFrom.Trim() + "," + BookFrom.Trim();
         }
-        if (ParamSecond[3] == "slip")
+        if (parts[3] == "slip")
         {
-            dateParamPair[0] = "DpId";
-            dateParamName[0] = "V";
-            dateParamValue[0] = ParamSecond[0];
-            dateParamPair[1] = "SlipType";
-            dateParamName[1] = "V";
-            dateParamValue[1] = ParamSecond[1];
-            dateParamPair[2] = "SlipNoPrefix";
-            dateParamName[2] = "V";
-            if (ParamSecond[2] != "")
+            paramName[0] = "DpId";
+            paramType[0] = "V";
+            paramValue[0] = parts[0];
+            paramName[1] = "SlipType";
+            paramType[1] = "V";
+            paramValue[1] = parts[1];
+            paramName[2] = "SlipNoPrefix";
+            paramType[2] = "V";
+            if (parts[2] != "")
             {
-                dateParamValue[2] = ParamSecond[2];
+                paramValue[2] = parts[2];
             }
             else
             {
-                dateParamValue[2] = "!";
+                paramValue[2] = "!";
             }
-            dateParamPair[3] = "SlipFrom";
-            dateParamName[3] = "V";
-            dateParamValue[3] = ParamSecond[4];
-            dateParamPair[4] = "SlipTo";
-            dateParamName[4] = "V";
-            dateParamValue[4] = ParamSecond[5];
-            DataTable dt = SQLProcedures.SelectProcedureArr("ShowBook", dateParamPair,
-               dateParamName, dateParamValue);
+            paramName[3] = "SlipFrom";
+            paramType[3] = "V";
+            paramValue[3] = parts[4];
+            paramName[4] = "SlipTo";
+            paramType[4] = "V";
+            paramValue[4] = parts[5];
+            DataTable dt = SQLProcedures.SelectProcedureArr("ShowBook", paramName,
+               paramType, paramValue);
             string TotalBooks = "";
             if (dt.Rows.Count > 0)
             {
@@ -132,30 +132,30 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
             return "b," + BookFrom.Trim() + "," + BookTo.Trim() + "," + TotalBooks;
         }
 
-        dateParamPair[0] = "DpId";
-        dateParamName[0] = "V";
-        dateParamValue[0] = ParamSecond[0];
+        paramName[0] = "DpId";
+        paramType[0] = "V";
+        paramValue[0] = parts[0];
 
-        dateParamPair[1] = "SlipType";
-        dateParamName[1] = "V";
-        dateParamValue[1] = ParamSecond[1];
-        dateParamPair[2] = "SlipNoPrefix";
-        dateParamName[2] = "V";
-        if (ParamSecond[2] != "")
+        paramName[1] = "SlipType";
+        paramType[1] = "V";
+        paramValue[1] = parts[1];
+        paramName[2] = "SlipNoPrefix";
+        paramType[2] = "V";
+        if (parts[2] != "")
         {
-            dateParamValue[2] = ParamSecond[2];
+            paramValue[2] = parts[2];
         }
         else
         {
-            dateParamValue[2] = "!";
+            paramValue[2] = "!";
         }
-        dateParamPair[3] = "BookFrom";
-        dateParamName[3] = "V";
-        dateParamValue[3] = ParamSecond[6];
-        dateParamPair[4] = "BookTo";
-        dateParamName[4] = "V";
-        dateParamValue[4] = ParamSecond[7];
-        DataTable dt1 = SQLProcedures.SelectProcedureArr("cdslAssignSlips", dateParamPair, dateParamName, dateParamValue);
+        paramName[3] = "BookFrom";
+        paramType[3] = "V";
+        paramValue[3] = parts[6];
+        paramName[4] = "BookTo";
+        paramType[4] = "V";
+        paramValue[4] = parts[7];
+        DataTable dt1 = SQLProcedures.SelectProcedureArr("cdslAssignSlips", paramName, paramType, paramValue);
 
         return "assignSlip," + dt1.Rows[0][1].ToString() + "," + dt1.Rows[0][2].ToString();
     }
@@ -259,9 +259,9 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
     #region _________________ Show Signature ___________________
     protected void gridSign_CustomCallback(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewCustomCallbackEventArgs e)
     {
-        string a = txtAccount_hidden.Text.ToString();
+        string accountId = txtAccount_hidden.Text;
 
-        string usqegid = System.Web.HttpContext.Current.Session["usersegid"].ToString();
+        string userSegId = System.Web.HttpContext.Current.Session["usersegid"].ToString();
 
         DataTable dt = new DataTable();
 
@@ -271,9 +271,9 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
             {
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@dp", dp);
-                cmd.Parameters.AddWithValue("@dpId", usqegid);
+                cmd.Parameters.AddWithValue("@dpId", userSegId);
                 cmd.Parameters.AddWithValue("@slipType", ddlSlipType.SelectedItem.Value.ToString());
-                cmd.Parameters.AddWithValue("@AccountID", a.ToString());
+                cmd.Parameters.AddWithValue("@AccountID", accountId);
                 cmd.Parameters.AddWithValue("@usertype", Session["EntryProfileType"].ToString());
                 cmd.CommandTimeout = 0;
                 using (SqlDataAdapter adap = new SqlDataAdapter(cmd))
@@ -311,7 +311,7 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
     {
         if (ViewState["Sign"] != null)
         {
-            DataTable dtBanlance = new DataTable();
+            DataTable dtBalance = new DataTable();
             DataTable dt1 = new DataTable();
             DataTable dt = new DataTable();
 
@@ -319,10 +319,10 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
             dt1 = oDBEngine.GetDataTable("tbl_master_companyexchange, tbl_master_segment", "exch_internalid", "exch_membershipType = seg_name and seg_id ='" + HttpContext.Current.Session["userlastsegment"].ToString() + "' and exch_compid='" + HttpContext.Current.Session["LastCompany"].ToString() + "'");
             if (dt.Rows.Count > 0)
             {
-                dtBanlance = oDBEngine.OpeningBalance(MainAcId, dt.Rows[0]["ID"].ToString(), oDBEngine.GetDate(), dt1.Rows[0][0].ToString(), System.Web.HttpContext.Current.Session["LastCompany"].ToString());
+                dtBalance = oDBEngine.OpeningBalance(MainAcId, dt.Rows[0]["ID"].ToString(), oDBEngine.GetDate(), dt1.Rows[0][0].ToString(), System.Web.HttpContext.Current.Session["LastCompany"].ToString());
             }
             e.Properties["cpTranDateValue"] = dt.Rows[0]["LastTransDate"].ToString();
-            e.Properties["cpLedgerBalance"] = dtBanlance.Rows[0][0].ToString();
+            e.Properties["cpLedgerBalance"] = dtBalance.Rows[0][0].ToString();
             e.Properties["cpBenID"] = dt.Rows[0]["AccName"].ToString();
         }
     }

@@ -42,26 +42,26 @@ public partial class management_frm_IssueSlipBooks1 : System.Web.UI.Page
     [System.Web.Services.WebMethod]
     public static string GetContactName(string custid)
     {
-        string[] key, value, type;
+        string[] key, type, value;
         string[] split = custid.Split('~');
         string SlipFrom = "", BookFrom="";
 
         if (split[3] == "pre")
         {
-            key = new string[5]; value = new string[5]; type = new string[5];
+            key = new string[5]; type = new string[5]; value = new string[5];
 
-            key[0] = "DpId"; value[0] = "V"; type[0] = split[0];
-            key[1] = "SlipType"; value[1] = "V"; type[1] = split[1];
-            key[2] = "SlipNoPrefix"; value[2] = "V";
+            key[0] = "DpId"; type[0] = "V"; value[0] = split[0];
+            key[1] = "SlipType"; type[1] = "V"; value[1] = split[1];
+            key[2] = "SlipNoPrefix"; type[2] = "V";
             if (split[2] != "")
             {
-                type[2] = split[2];
+                value[2] = split[2];
             }
             else
             {
-                type[2] = "!";
+                value[2] = "!";
             }
-            DataTable dt = SQLProcedures.SelectProcedureArr("ShowNxtSlip", key, value, type);
+            DataTable dt = SQLProcedures.SelectProcedureArr("ShowNxtSlip", key, type, value);
             if (dt.Rows.Count > 0)
             {
                 SlipFrom = dt.Rows[0]["DPSlipsStock_SlipFrom"].ToString();
@@ -75,23 +75,23 @@ public partial class management_frm_IssueSlipBooks1 : System.Web.UI.Page
         }
         else if (split[3] == "slip")
         {
-            key = new string[5]; value = new string[5]; type = new string[5];
+            key = new string[5]; type = new string[5]; value = new string[5];
 
-            key[0] = "DpId"; value[0] = "V"; type[0] = split[0];
-            key[1] = "SlipType"; value[1] = "V"; type[1] = split[1];
-            key[2] = "SlipNoPrefix"; value[2] = "V";
+            key[0] = "DpId"; type[0] = "V"; value[0] = split[0];
+            key[1] = "SlipType"; type[1] = "V"; value[1] = split[1];
+            key[2] = "SlipNoPrefix"; type[2] = "V";
             if (split[2] != "")
             {
-                type[2] = split[2];
+                value[2] = split[2];
             }
             else
             {
-                type[2] = "!";
+                value[2] = "!";
             }
-            key[3] = "SlipFrom"; value[3] = "V"; type[3] = split[4];
-            key[4] = "SlipTo"; value[4] = "V"; type[4] = split[5];
+            key[3] = "SlipFrom"; type[3] = "V"; value[3] = split[4];
+            key[4] = "SlipTo"; type[4] = "V"; value[4] = split[5];
 
-            DataTable dt = SQLProcedures.SelectProcedureArr("ShowBook", key, value, type);
+            DataTable dt = SQLProcedures.SelectProcedureArr("ShowBook", key, type, value);
             if (dt.Rows.Count > 0)
             {
                 SlipFrom = dt.Rows[0]["bookfrom"].ToString();
@@ -105,23 +105,23 @@ public partial class management_frm_IssueSlipBooks1 : System.Web.UI.Page
         }
         else
         {
-            key = new string[5]; value = new string[5]; type = new string[5];
+            key = new string[5]; type = new string[5]; value = new string[5];
 
-            key[0] = "DpId"; value[0] = "V"; type[0] = split[0];
-            key[1] = "SlipType"; value[1] = "V"; type[1] = split[1];
-            key[2] = "SlipNoPrefix"; value[2] = "V";
+            key[0] = "DpId"; type[0] = "V"; value[0] = split[0];
+            key[1] = "SlipType"; type[1] = "V"; value[1] = split[1];
+            key[2] = "SlipNoPrefix"; type[2] = "V";
             if (split[2] != "")
             {
-                type[2] = split[2];
+                value[2] = split[2];
             }
             else
             {
-                type[2] = "!";
+                value[2] = "!";
             }
-            key[3] = "BookFrom"; value[3] = "V"; type[3] = split[6];
-            key[4] = "BookTo"; value[4] = "V"; type[4] = split[7];
+            key[3] = "BookFrom"; type[3] = "V"; value[3] = split[6];
+            key[4] = "BookTo"; type[4] = "V"; value[4] = split[7];
 
-            DataTable dt = SQLProcedures.SelectProcedureArr("cdslAssignSlips", key, value, type);
+            DataTable dt = SQLProcedures.SelectProcedureArr("cdslAssignSlips", key, type, value);
 
             return "assignSlip," + dt.Rows[0][1].ToString() + "," + dt.Rows[0][2].ToString();
         }
