@@ -12,7 +12,7 @@ using System.Web.UI.HtmlControls;
 
 public partial class management_Tradesiframe : System.Web.UI.Page
 {
-    string TableName, t1, OutPut;
+    string TableName, securityLine, OutPut;
     FileInfo FFIXCSV;
     FileInfo securitytxt;
     string UploadPath;
@@ -87,11 +87,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page
 
             if (IsValidFile(securitycsv))
             {
-                ExportCSV.Classes.ClsSQLCSV cscsv = new ExportCSV.Classes.ClsSQLCSV();
-
-
-
-                DBEngine case1 = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+                DBEngine dbEngine = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
                 if (ddlFileList.SelectedValue == "3" || ddlFileList.SelectedValue == "2")
@@ -108,7 +104,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page
                     InputValue[1] = TableName.ToString().Trim();
 
                     SQLProcedures.SelectProcedureArr("CsvBulkImportTrade", InputName, InputType, InputValue);
-                    strdate = case1.GetFieldValue("TempTableTrade", "Top(1) Trd_EntryDate", null, 1);
+                    strdate = dbEngine.GetFieldValue("TempTableTrade", "Top(1) Trd_EntryDate", null, 1);
                     stringdate = strdate[0, 0].ToString();
                     stringdate = stringdate.Substring(0, 11);
 
@@ -1419,7 +1415,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page
                             importstatus.Text = "File " + fileName + "Successfully Uploaded";
 
 
-                            DataTable newold = (DataTable)SQLProcedures.SelectProcedureArr("SP_INSUP_TradeNOWDATE_OLD", InputName, InputType, InputValue);
+                            DataTable newold = SQLProcedures.SelectProcedureArr("SP_INSUP_TradeNOWDATE_OLD", InputName, InputType, InputValue);
 
 
                             stringdate = newold.Rows[0][0].ToString();
@@ -1696,7 +1692,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page
     public void UpdateNsdlTrade()
     {
         ClearArray();
-        DBEngine oDBEngine = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
         InputName[0] = "Module";
         InputName[1] = "ModifyUser";
@@ -1779,8 +1774,6 @@ public partial class management_Tradesiframe : System.Web.UI.Page
     {
 
 
-        string path1 = Path.GetFullPath(ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "security.txt");
-
         string saveFilePath = Path.GetFullPath(ConfigurationManager.AppSettings["SaveCSVsql"].ToString() + "security.txt");
         securitytxt = new FileInfo(saveFilePath);
 
@@ -1809,11 +1802,9 @@ public partial class management_Tradesiframe : System.Web.UI.Page
         {
             while (!r.EndOfStream)
             {
-                t1 = r.ReadLine();
+                securityLine = r.ReadLine();
 
-                string str = t1.ToString();
-
-                string[] split = str.Split(new Char[] { '|' });
+                string[] split = securityLine.Split(new Char[] { '|' });
                 for (int count = 0; count < dt1.Rows.Count; count++)
                 {
                     string s = dt1.Rows[count]["exchangetrades_securityseries"].ToString().Trim();
@@ -1823,7 +1814,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page
                     }
                     if (split[1] == dt1.Rows[count]["exchangetrades_securitysymbol"].ToString().Trim() && split[2] == s)
                     {
-                        sb.Append(t1 + '\n');
+                        sb.Append(securityLine + '\n');
                     }
                 }
             }
@@ -2040,7 +2031,7 @@ public partial class management_Tradesiframe : System.Web.UI.Page
 
                     if ((System.DBNull.Value != (dt.Rows[i]["IssuseStrtDate"])) && dt.Rows[i]["IssuseStrtDate"].ToString() != "")
                     {
-                        InputValue[11] = referenceDate.AddSeconds(Convert.ToDouble(dt.Rows[i]["IssuseStrtDate"].ToString())).ToString(); ;
+                        InputValue[11] = referenceDate.AddSeconds(Convert.ToDouble(dt.Rows[i]["IssuseStrtDate"].ToString())).ToString();
                     }
 
 

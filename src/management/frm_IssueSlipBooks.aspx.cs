@@ -59,7 +59,7 @@ public partial class management_frm_IssueSlipBooks : System.Web.UI.Page, System.
         string[] paramValue = new string[5];
         string[] parts;
         parts = custid.Split('~');
-        string DpId = ""; string SlipFrom = ""; string BookFrom = ""; string BookTo = "";
+        string SlipFrom = ""; string BookFrom = ""; string BookTo = "";
         if (parts[3] == "pre")
         {
             paramName[0] = "DpId";

@@ -1,7 +1,0 @@
-namespace ExportCSV.Classes
-{
-    /// <summary>The trade import page creates one and calls nothing on it.</summary>
-    public class ClsSQLCSV
-    {
-    }
-}
