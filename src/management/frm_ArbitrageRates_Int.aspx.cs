@@ -41,7 +41,22 @@ public partial class Management_ArbitrageRates_Int : System.Web.UI.Page
 
     void filldata()
     {
-        DataTable dt = oDBEngine.GetDataTable("\r\n        Select \r\n        IntArbRates_ID,\r\n        IntArbRates_Date,\r\n        IntArbRates_AssetID,\r\n        IntArbRates_ExchangeFrom,\r\n        IntArbRates_ExchangeTo,\r\n        IntArbRates_ExpiryFrom,\r\n        IntArbRates_ExpiryTo,\r\n        IntArbRates_Rate,\r\n        IntArbRates_HChrg,\r\n        IntArbRates_Prm,\r\n        IntArbRates_FPrm,\r\n\tIntArbRates_ExchangeSegmentID\r\n        from Trans_IntArbRates\r\n        Where IntArbRates_id='" + SqlSafe(id) + "'");      
+        DataTable dt = oDBEngine.GetDataTable(@"
+        Select
+        IntArbRates_ID,
+        IntArbRates_Date,
+        IntArbRates_AssetID,
+        IntArbRates_ExchangeFrom,
+        IntArbRates_ExchangeTo,
+        IntArbRates_ExpiryFrom,
+        IntArbRates_ExpiryTo,
+        IntArbRates_Rate,
+        IntArbRates_HChrg,
+        IntArbRates_Prm,
+        IntArbRates_FPrm,
+        IntArbRates_ExchangeSegmentID
+        from Trans_IntArbRates
+        Where IntArbRates_id='" + SqlSafe(id) + "'");      
 
 
         string[,] exch = oDBEngine.GetFieldValue("Master_Exchange", "isnull(rtrim(Exchange_shortname),''),Exchange_id", "Exchange_id='" + dt.Rows[0]["IntArbRates_ExchangeFrom"].ToString() + "'", 2);
@@ -102,7 +117,13 @@ public partial class Management_ArbitrageRates_Int : System.Web.UI.Page
     int isRecordExists(string exchangeFrom,string exchangeTo)
     {
         string result="";
-        string whr = "IntArbRates_Date='" + dtDate.Date + "' \r\n                and IntArbRates_AssetID='" + SqlSafe(txtasset_hidden.Text.Split('~')[0]) + "' \r\n\t\tand IntArbRates_ExchangeSegmentID='" + Session["ExchangeSegmentID"].ToString() + "'\t\r\n                and IntArbRates_ExchangeFrom='" + SqlSafe(exchangeFrom) + "'\r\n                and IntArbRates_ExchangeTo='" + SqlSafe(exchangeTo) + "'\r\n                and IntArbRates_ExpiryFrom='" + dtExFrom.Date + "' \r\n                and IntArbRates_ExpiryTo='" + dtExTo.Date + "'";
+        string whr = "IntArbRates_Date='" + dtDate.Date + @"'
+                and IntArbRates_AssetID='" + SqlSafe(txtasset_hidden.Text.Split('~')[0]) + @"'
+                and IntArbRates_ExchangeSegmentID='" + Session["ExchangeSegmentID"].ToString() + @"'
+                and IntArbRates_ExchangeFrom='" + SqlSafe(exchangeFrom) + @"'
+                and IntArbRates_ExchangeTo='" + SqlSafe(exchangeTo) + @"'
+                and IntArbRates_ExpiryFrom='" + dtExFrom.Date + @"'
+                and IntArbRates_ExpiryTo='" + dtExTo.Date + "'";
         if (id != "Add")
         {
             whr = whr + " and IntArbRates_Id<>'" + SqlSafe(id) + "'";
@@ -115,14 +136,29 @@ public partial class Management_ArbitrageRates_Int : System.Web.UI.Page
     int isRecordExists(string exchange,object expDate, int updateID )
     {
         string result = "";       
-        string whr ="IntArbRates_AssetID='" + SqlSafe(txtasset_hidden.Text.Split('~')[0]) + "' \r\n                and IntArbRates_ExchangeSegmentID='" + Session["ExchangeSegmentID"].ToString() + "'\r\n                // and IntArbRates_ExchangeID='" + SqlSafe(exchange) + "'\r\n                and IntArbRates_ID !='" + updateID + "'";
+        string whr ="IntArbRates_AssetID='" + SqlSafe(txtasset_hidden.Text.Split('~')[0]) + @"'
+                and IntArbRates_ExchangeSegmentID='" + Session["ExchangeSegmentID"].ToString() + @"'
+                // and IntArbRates_ExchangeID='" + SqlSafe(exchange) + @"'
+                and IntArbRates_ID !='" + updateID + "'";
         result = oDBEngine.GetFieldValue("Trans_IntArbRates", "IntArbRates_ID", whr, 1)[0, 0].ToString();
         if (result != "n") return 2;        
         return 1;
     }
     int InsertValue(string exchangefrom,string exchangeto)
     {
-      return  oDBEngine.InsurtFieldValue("Trans_IntArbRates","IntArbRates_Date,\r\n                        IntArbRates_AssetID,\r\n                        IntArbRates_ExchangeFrom,\r\n                        IntArbRates_ExchangeTo,\r\n                        IntArbRates_ExpiryFrom,\r\n                        IntArbRates_ExpiryTo,\r\n                        IntArbRates_Rate,\r\n                        IntArbRates_HChrg,\r\n                        IntArbRates_Prm,\r\n                        IntArbRates_FPrm,\r\n                        IntArbRates_CreateTime,\r\n                        IntArbRates_CreateUser,\r\n\t\t\tIntArbRates_ExchangeSegmentID"
+      return  oDBEngine.InsurtFieldValue("Trans_IntArbRates",@"IntArbRates_Date,
+                        IntArbRates_AssetID,
+                        IntArbRates_ExchangeFrom,
+                        IntArbRates_ExchangeTo,
+                        IntArbRates_ExpiryFrom,
+                        IntArbRates_ExpiryTo,
+                        IntArbRates_Rate,
+                        IntArbRates_HChrg,
+                        IntArbRates_Prm,
+                        IntArbRates_FPrm,
+                        IntArbRates_CreateTime,
+                        IntArbRates_CreateUser,
+                        IntArbRates_ExchangeSegmentID"
           , "'" + dtDate .Value+ "','" + SqlSafe(txtasset_hidden.Text.Split('~')[0]) + "','" + SqlSafe(exchangefrom) + "','" + SqlSafe(exchangeto) + "','" + dtExFrom.Value + "','" + dtExTo.Value + "','" + SqlSafe(txtRate.Text) + "','" + SqlSafe(txtHChrg.Text) + "','" + SqlSafe(txtPrm.Text) + "','" + SqlSafe(txtFPrm.Text) + "','" +oDBEngine.GetDate()  + "','" + Convert.ToString(Session["UserId"]) + "','" + Convert.ToInt32(System.Web.HttpContext.Current.Session["ExchangeSegmentID"]) + "'");
     }
     int UpdateValue(string id)
