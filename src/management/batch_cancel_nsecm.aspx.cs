@@ -338,7 +338,7 @@ public partial class management_batch_cancel_nsecm : System.Web.UI.Page, IRequir
         // client, and the confirmation returns through btnDelete_Click.
         if (Display == "yes")
         {
-            DeleteBath();
+            DeleteBatch();
         }
         else if (Convert.ToString(ViewState["AllowedIds"]) != "")
         {
@@ -351,7 +351,7 @@ public partial class management_batch_cancel_nsecm : System.Web.UI.Page, IRequir
         }
     }
 
-    protected void DeleteBath()
+    protected void DeleteBatch()
     {
 
 
@@ -400,6 +400,6 @@ public partial class management_batch_cancel_nsecm : System.Web.UI.Page, IRequir
 
     protected void btnDelete_Click(object sender, EventArgs e)
     {
-        DeleteBath();
+        DeleteBatch();
     }
 }

@@ -69,29 +69,29 @@ public partial class management_frm_UnreconciledDematTransactions_Show : System.
     }
     protected void grid_CustomCallback(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewCustomCallbackEventArgs e)
     {
-        string[] paramaeters = e.Parameters.Split('~');
-        if (paramaeters[0] == "cust")
+        string[] parameters = e.Parameters.Split('~');
+        if (parameters[0] == "cust")
         {
-            if (paramaeters[1] == "s")
+            if (parameters[1] == "s")
             {
                 gridCustomer.Settings.ShowFilterRow = true;
             }
-            else if (paramaeters[1] == "All")
+            else if (parameters[1] == "All")
             {
                 gridCustomer.FilterExpression = string.Empty;
             }
         }
-        else if (paramaeters[0] == "prod")
+        else if (parameters[0] == "prod")
         {
-            if (paramaeters[1] == "s")
+            if (parameters[1] == "s")
             {
                 gridProduct.Settings.ShowFilterRow = true;
             }
-            else if (paramaeters[1] == "All")
+            else if (parameters[1] == "All")
             {
                 gridProduct.FilterExpression = string.Empty;
             }
         }
-        bindGrid(paramaeters[0]);
+        bindGrid(parameters[0]);
     }
 }
