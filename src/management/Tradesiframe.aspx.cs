@@ -87,6 +87,10 @@ public partial class management_Tradesiframe : System.Web.UI.Page
 
             if (IsValidFile(securitycsv))
             {
+                ExportCSV.Classes.ClsSQLCSV cscsv = new ExportCSV.Classes.ClsSQLCSV();
+
+
+
                 DBEngine dbEngine = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
 
